@@ -132,7 +132,7 @@ IF COL_LENGTH('dbo.ApplicationSessions', 'UserID') IS NULL
         // -h -1 drops column headers and -W trims padding, so the first line that is not a
         // row-count message holds the scalar value.
         return result.Output
-            .Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
+            .Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries).Select(part => part.Trim()).Where(part => part.Length > 0)
             .FirstOrDefault(line => !line.EndsWith("rows affected)", StringComparison.OrdinalIgnoreCase)) ?? string.Empty;
     }
 

@@ -251,7 +251,7 @@ namespace TalneFen
             // 
             // picLogoMimeNia
             // 
-            this.picLogoMimeNia.Image = TalneFen.Properties.Resources.Stemma_MimeNia_Italiana;
+            this.picLogoMimeNia.Image = TalneFen.Properties.Resources.Stemma_Marina_Militare_Italiana;
             this.picLogoMimeNia.Location = new Point(-4, -3);
             this.picLogoMimeNia.Name = "picLogoMimeNia";
             this.picLogoMimeNia.Size = new Size(57, 58);

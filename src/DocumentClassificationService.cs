@@ -512,9 +512,9 @@ public sealed partial class DocumentClassificationService : IDocumentClassificat
         ["permits"] = new[] { "permits", "permit", "license", "licenses" }
     };
 
-    [GeneratedRegex(@"[^a-z0-9]+", RegexOptions.IgnoreCase)]
-    private static partial Regex NonAlphaNumericRegex();
+    private static readonly Regex NonAlphaNumericRegexInstance = new(@"[^a-z0-9]+", RegexOptions.IgnoreCase);
+    private static Regex NonAlphaNumericRegex() => NonAlphaNumericRegexInstance;
 
-    [GeneratedRegex(@"\s+")]
-    private static partial Regex MultipleSpacesRegex();
+    private static readonly Regex MultipleSpacesRegexInstance = new(@"\s+");
+    private static Regex MultipleSpacesRegex() => MultipleSpacesRegexInstance;
 }

@@ -90,7 +90,7 @@ public sealed partial class DocumentMetadataExtractor : IDocumentMetadataExtract
         AddExactKeywords(result, documentText);
         // Issues are added only for a missing originator or date, so Success means both were
         // found. The source document's own issues are not copied on this path.
-        result.Status = result.Issues.Count == 0 ? DocumentAnalysisStatus.Success : DocumentAnalysisStatus.PartialSuccess;
+        result.Status = result.Issues.Count == 0 ? DocumentAnalysisStatus.Success : DocumentAnalysisStatus.Partial;
         result.StatusMessage = result.Status == DocumentAnalysisStatus.Success
             ? "Explicit document metadata was extracted successfully."
             : "Some metadata was not explicitly present. Review the available facts and complete the remaining fields manually.";
@@ -359,7 +359,7 @@ public sealed partial class DocumentMetadataExtractor : IDocumentMetadataExtract
     {
         // Lines are trimmed, which also removes a trailing '\r'. If the phrase spans a line break,
         // no single line contains it and the phrase itself is returned.
-        var line = pageText.Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
+        var line = pageText.Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(part => part.Trim()).Where(part => part.Length > 0)
             .FirstOrDefault(item => item.Contains(value, StringComparison.OrdinalIgnoreCase));
         return line ?? value;
     }
@@ -425,50 +425,50 @@ public sealed partial class DocumentMetadataExtractor : IDocumentMetadataExtract
         return new ExtractedFact(value.Trim().TrimEnd('.', ',', ';'), evidence.Trim(), page.PageNumber, confidence);
     }
 
-    [GeneratedRegex(@"(?im)^\s*(?:Originator|Document\s+Origin|Issued\s+By|Prepared\s+By|Sender|From)\s*[:\-]\s*(?<value>[^\r\n]+)")]
-    private static partial Regex OriginatorLabelRegex();
+    private static readonly Regex OriginatorLabelRegexInstance = new(@"(?im)^\s*(?:Originator|Document\s+Origin|Issued\s+By|Prepared\s+By|Sender|From)\s*[:\-]\s*(?<value>[^\r\n]+)");
+    private static Regex OriginatorLabelRegex() => OriginatorLabelRegexInstance;
 
     /// <summary>
     /// The whole line must be the domain, so domains inside sentences or URLs are ignored.
     /// </summary>
-    [GeneratedRegex(@"(?im)^\s*(?<value>(?:www\.)?[a-z0-9][a-z0-9.-]*\.(?:gov|com|org|net|edu))\s*$", RegexOptions.IgnoreCase)]
-    private static partial Regex StandaloneDomainRegex();
+    private static readonly Regex StandaloneDomainRegexInstance = new(@"(?im)^\s*(?<value>(?:www\.)?[a-z0-9][a-z0-9.-]*\.(?:gov|com|org|net|edu))\s*$", RegexOptions.IgnoreCase);
+    private static Regex StandaloneDomainRegex() => StandaloneDomainRegexInstance;
 
     /// <summary>
     /// The separator is optional, and "Date" alone matches inside any "... Date" label.
     /// </summary>
-    [GeneratedRegex(@"(?im)\b(?:Created\s+on|Created\s+Date|Document\s+Date|Invoice\s+Date|Statement\s+Date|Issue\s+Date|Issued\s+Date|Effective\s+Date|Letter\s+Date|Date)\s*[:\-]?\s*(?<value>(?:\d{1,4}[/-]){2}\d{1,4}|[A-Za-z]{3,9}\s+\d{1,2},\s+\d{4})")]
-    private static partial Regex DocumentDateRegex();
+    private static readonly Regex DocumentDateRegexInstance = new(@"(?im)\b(?:Created\s+on|Created\s+Date|Document\s+Date|Invoice\s+Date|Statement\s+Date|Issue\s+Date|Issued\s+Date|Effective\s+Date|Letter\s+Date|Date)\s*[:\-]?\s*(?<value>(?:\d{1,4}[/-]){2}\d{1,4}|[A-Za-z]{3,9}\s+\d{1,2},\s+\d{4})");
+    private static Regex DocumentDateRegex() => DocumentDateRegexInstance;
 
-    [GeneratedRegex(@"(?im)^\s*Business\s+Name\s*[:\-]\s*(?<value>[^\r\n]+)")]
-    private static partial Regex BusinessNameLabelRegex();
+    private static readonly Regex BusinessNameLabelRegexInstance = new(@"(?im)^\s*Business\s+Name\s*[:\-]\s*(?<value>[^\r\n]+)");
+    private static Regex BusinessNameLabelRegex() => BusinessNameLabelRegexInstance;
 
     /// <summary>
     /// The value is the first non-empty line after the heading.
     /// </summary>
-    [GeneratedRegex(@"(?im)New\s+business\s+checklist\s+for\s*[\r\n]+\s*(?<value>[^\r\n]+)")]
-    private static partial Regex ChecklistForRegex();
+    private static readonly Regex ChecklistForRegexInstance = new(@"(?im)New\s+business\s+checklist\s+for\s*[\r\n]+\s*(?<value>[^\r\n]+)");
+    private static Regex ChecklistForRegex() => ChecklistForRegexInstance;
 
-    [GeneratedRegex(@"(?im)^\s*(?:Checklist|Reference)(?:\s+(?:Number|No\.?|Nr\.?))?\s*[:\-]\s*(?<value>[A-Z0-9-]+)")]
-    private static partial Regex ChecklistNumberLabelRegex();
+    private static readonly Regex ChecklistNumberLabelRegexInstance = new(@"(?im)^\s*(?:Checklist|Reference)(?:\s+(?:Number|No\.?|Nr\.?))?\s*[:\-]\s*(?<value>[A-Z0-9-]+)");
+    private static Regex ChecklistNumberLabelRegex() => ChecklistNumberLabelRegexInstance;
 
-    [GeneratedRegex(@"\b[A-Z]{2}-\d{8}\b", RegexOptions.IgnoreCase)]
-    private static partial Regex ChecklistIdentifierRegex();
+    private static readonly Regex ChecklistIdentifierRegexInstance = new(@"\b[A-Z]{2}-\d{8}\b", RegexOptions.IgnoreCase);
+    private static Regex ChecklistIdentifierRegex() => ChecklistIdentifierRegexInstance;
 
-    [GeneratedRegex(@"(?i)(?:As\s+a|register\s+your)\s+(?<value>Limited\s+Liability\s+Company(?:\s*\(LLC\))?)")]
-    private static partial Regex LegalStructureRegex();
+    private static readonly Regex LegalStructureRegexInstance = new(@"(?i)(?:As\s+a|register\s+your)\s+(?<value>Limited\s+Liability\s+Company(?:\s*\(LLC\))?)");
+    private static Regex LegalStructureRegex() => LegalStructureRegexInstance;
 
-    [GeneratedRegex(@"(?is)Your\s+NAICS\s+code\s*:\s*(?<name>[^\r\n(]+)\s*\((?<code>\d{2,6})\)")]
-    private static partial Regex NaicsCodeRegex();
+    private static readonly Regex NaicsCodeRegexInstance = new(@"(?is)Your\s+NAICS\s+code\s*:\s*(?<name>[^\r\n(]+)\s*\((?<code>\d{2,6})\)");
+    private static Regex NaicsCodeRegex() => NaicsCodeRegexInstance;
 
-    [GeneratedRegex(@"(?is)Your\s+NAICS\s+sub-?code\s*:\s*(?<name>[^\r\n(]+)\s*\((?<code>\d{4,8})\)")]
-    private static partial Regex NaicsSubCodeRegex();
+    private static readonly Regex NaicsSubCodeRegexInstance = new(@"(?is)Your\s+NAICS\s+sub-?code\s*:\s*(?<name>[^\r\n(]+)\s*\((?<code>\d{4,8})\)");
+    private static Regex NaicsSubCodeRegex() => NaicsSubCodeRegexInstance;
 
-    [GeneratedRegex(@"(?i)\bState\s+of\s+(?<value>Connecticut)\b")]
-    private static partial Regex StateRegex();
+    private static readonly Regex StateRegexInstance = new(@"(?i)\bState\s+of\s+(?<value>Connecticut)\b");
+    private static Regex StateRegex() => StateRegexInstance;
 
-    [GeneratedRegex(@"(?im)^\s*(?<name>[A-Za-z][A-Za-z0-9 /#().&'\-]{1,60})\s*:\s*(?<value>[^\r\n]{1,500})\s*$")]
-    private static partial Regex LabeledAttributeRegex();
+    private static readonly Regex LabeledAttributeRegexInstance = new(@"(?im)^\s*(?<name>[A-Za-z][A-Za-z0-9 /#().&'\-]{1,60})\s*:\s*(?<value>[^\r\n]{1,500})\s*$");
+    private static Regex LabeledAttributeRegex() => LabeledAttributeRegexInstance;
     private sealed record ExtractedFact(string Value, string Evidence, int PageNumber, decimal Confidence);
     private sealed record NaicsFacts(
         ExtractedFact? Code,

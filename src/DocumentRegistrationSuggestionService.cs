@@ -200,7 +200,7 @@ public sealed class DocumentRegistrationSuggestionService : IDocumentRegistratio
         return documentText.Pages
             .OrderBy(page => page.PageNumber)
             .Take(2)
-            .SelectMany(page => page.Text.Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
+            .SelectMany(page => page.Text.Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(part => part.Trim()).Where(part => part.Length > 0))
             .Select(line => System.Text.RegularExpressions.Regex.Replace(line, "\\s+", " ").Trim())
             .Where(line => line.Length is >= 6 and <= 240)
             .Where(line => !line.Equals("Contents", StringComparison.OrdinalIgnoreCase))

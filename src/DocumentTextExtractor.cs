@@ -567,7 +567,7 @@ public sealed class DocumentTextExtractor : IDocumentTextExtractor
     {
         // CRLF is replaced before lone CR, so "a\r\nb" becomes "a\nb" rather than "a\n\nb".
         return (text ?? string.Empty)
-            .Replace("\r\n", "\n", StringComparison.Ordinal)
+            .Replace("\r\n", "\n")
             .Replace('\r', '\n')
             .Trim();
     }

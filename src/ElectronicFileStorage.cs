@@ -136,7 +136,7 @@ internal static class ElectronicFileStorage
 
         // Invalid characters become spaces, runs of whitespace collapse to one space, and leading
         // and trailing dots and spaces are trimmed. "  a//b.. " becomes "a b".
-        sanitized = string.Join(" ", sanitized.Split((char[]?)null, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries));
+        sanitized = string.Join(" ", sanitized.Split((char[]?)null, StringSplitOptions.RemoveEmptyEntries));
         sanitized = sanitized.Trim('.', ' ');
         if (sanitized.Length > maximumLength)
         {

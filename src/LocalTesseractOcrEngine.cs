@@ -278,7 +278,7 @@ public sealed class LocalTesseractOcrEngine : IDocumentOcrEngine
     private static string NormalizeText(string? text)
     {
         return (text ?? string.Empty)
-            .Replace("\r\n", "\n", StringComparison.Ordinal)
+            .Replace("\r\n", "\n")
             .Replace('\r', '\n')
             .Trim();
     }

@@ -8,6 +8,9 @@ namespace TalneFen
         System = 0,
         Extracted = 1,
         Suggested = 2,
-        Required = 3
+        Required = 3,
+        Detected = 4,
+        Mixed = 5,
+        Inferred = 6
     }
 }

@@ -131,7 +131,7 @@ internal sealed class UserRepository
             DisplayName = rows[0][2],
             IsActive = rows[0][3].Trim() == "1",
             MustChangePassword = rows[0][4].Trim() == "1",
-            Roles = rows[0][5].Split(';', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).ToList()
+            Roles = rows[0][5].Split(';', StringSplitOptions.RemoveEmptyEntries).Select(part => part.Trim()).Where(part => part.Length > 0).ToList()
         };
     }
 
@@ -464,7 +464,8 @@ internal sealed class UserRepository
     private static string HashPasswordWithSalt(string password, string salt)
     {
         var saltBytes = Convert.FromBase64String(salt);
-        var hash = Rfc2898DeriveBytes.Pbkdf2(password, saltBytes, Pbkdf2Iterations, HashAlgorithmName.SHA256, 32);
+        using var pbkdf2 = new Rfc2898DeriveBytes(password, saltBytes, Pbkdf2Iterations, HashAlgorithmName.SHA256);
+        var hash = pbkdf2.GetBytes(32);
         return Convert.ToHexString(hash);
     }
 
@@ -497,7 +498,7 @@ internal sealed class UserRepository
             }
 
             var value = result.Output
-                .Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
+                .Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries).Select(part => part.Trim()).Where(part => part.Length > 0)
                 .FirstOrDefault(line => !line.EndsWith("rows affected)", StringComparison.OrdinalIgnoreCase)
                                         && int.TryParse(line.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out _));
 
@@ -575,7 +576,7 @@ internal sealed class UserRepository
 
     private static string SqlTextList(string semicolonSeparatedRoles)
     {
-        var roles = semicolonSeparatedRoles.Split(';', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+        var roles = semicolonSeparatedRoles.Split(';', StringSplitOptions.RemoveEmptyEntries).Select(part => part.Trim()).Where(part => part.Length > 0).ToArray();
         return roles.Length == 0 ? "N''" : string.Join(", ", roles.Select(SqlText));
     }
 

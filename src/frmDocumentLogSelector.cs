@@ -547,7 +547,7 @@ public sealed class frmDocumentLogSelector : Form
             Description = record.OriginatingEntity,
             Subject = record.Subject,
             Content = frmRegister.ToPlainNotes(record.Notes),
-            Logo = CustomerSettingsRepository.LoadConfiguredLogoOrDefault() ?? Resources.Stemma_GarraVik
+            Logo = CustomerSettingsRepository.LoadConfiguredLogoOrDefault() ?? Resources.Stemma_Marina_Militare_Italiana
         };
     }
 

@@ -111,7 +111,7 @@ public class frmFolderLabel : Form
         // picLabelImage
         // 
         picLabelImage.ErrorImage = null;
-        picLabelImage.Image = Properties.Resources.DalnoRen1;
+        picLabelImage.Image = Properties.Resources.PoliziaStradale1;
         picLabelImage.Location = new Point(12, 28);
         picLabelImage.Name = "picLabelImage";
         picLabelImage.Size = new Size(36, 36);

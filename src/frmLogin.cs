@@ -1,7 +1,3 @@
-using TalneFen.Helpers;
-using TalneFen.Models;
-using TalneFen.Repositories;
-
 namespace TalneFen;
 
 public sealed class frmLogin : Form

@@ -254,8 +254,8 @@ namespace TalneFen
             // 
             // pbxCusomLogo
             // 
-            pbxCusomLogo.Image = Properties.Resources.DalnoRen1;
-            pbxCusomLogo.InitialImage = Properties.Resources.DalnoRen1;
+            pbxCusomLogo.Image = Properties.Resources.PoliziaStradale1;
+            pbxCusomLogo.InitialImage = Properties.Resources.PoliziaStradale1;
             pbxCusomLogo.Location = new System.Drawing.Point(1161, 138);
             pbxCusomLogo.Name = "pbxCusomLogo";
             pbxCusomLogo.Size = new System.Drawing.Size(392, 489);

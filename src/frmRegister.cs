@@ -307,7 +307,7 @@ namespace TalneFen
 
             dtpDateActionDue.Value = DateTime.Today;
             dtpDateActionDue.Checked = false;
-            DatePickerTypingHelper.ApplyBlankFormat(dtpDateActionDue, optional: true);
+            DatePickerTypingHelper.ApplyBlankFormat(dtpDateActionDue, blankWhenUnchecked: true);
 
             // Setting Text to empty shows a blank box instead of 0. Saving still requires more
             // than zero pages.
@@ -356,7 +356,7 @@ namespace TalneFen
             dtpDocumentRecordDate.Checked = CurrentMode != RegisterMode.EditRecord;
             dtpDateActionDue.Value = loadedRecord.ActionRequiredDate ?? DateTime.Today;
             dtpDateActionDue.Checked = loadedRecord.ActionRequiredDate.HasValue;
-            DatePickerTypingHelper.ApplyBlankFormat(dtpDateActionDue, optional: true);
+            DatePickerTypingHelper.ApplyBlankFormat(dtpDateActionDue, blankWhenUnchecked: true);
             nudPages.Minimum = 0;
             // Raises the maximum before assigning the value, so a large stored page count does not
             // throw.

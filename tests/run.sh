@@ -1,0 +1,18 @@
+#!/usr/bin/env bash
+# Builds the program and the tests, then runs every test under Mono (inside Xvfb when there is no display).
+# Ends with "N passed, N failed" from the runner's own counts; exits non-zero when a test fails.
+set -euo pipefail
+here=$(cd "$(dirname "$0")" && pwd)
+dotnet build "$here/TalneFen.Tests/TalneFen.Tests.csproj" -nologo -v q -c Debug
+runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+export MONO_IOMAP=all
+xvfb=()
+[ -n "${DISPLAY:-}" ] || xvfb=(xvfb-run -a -s "-screen 0 1600x1000x24")
+set +e
+"${xvfb[@]}" mono "$runner" "$here/TalneFen.Tests/bin/Debug/net48/TalneFen.Tests.dll" -noshadow "$@" | tee /tmp/talnefen-tests.log
+status=${PIPESTATUS[0]}
+set -e
+summary=$(grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+, Skipped: [0-9]+" /tmp/talnefen-tests.log | tail -1)
+read -r total errors failed skipped <<<"$(sed -E 's/.*Total: ([0-9]+), Errors: ([0-9]+), Failed: ([0-9]+), Skipped: ([0-9]+).*/\1 \2 \3 \4/' <<<"$summary")"
+echo "$((total - errors - failed - skipped)) passed, $((failed + errors)) failed, $skipped skipped"
+exit "$status"
