@@ -394,6 +394,8 @@ WHERE FolderID = {folderID};");
         process.StartInfo.ArgumentList.Add("-d");
         process.StartInfo.ArgumentList.Add(AppDatabaseConfig.DatabaseName);
         process.StartInfo.ArgumentList.Add("-E");
+        // -b makes a failed statement, such as a THROW, end sqlcmd with a nonzero exit code.
+        process.StartInfo.ArgumentList.Add("-b");
         process.StartInfo.ArgumentList.Add("-W");
         // -x turns off sqlcmd variable substitution, so "$(" in data is sent as written.
         process.StartInfo.ArgumentList.Add("-x");
@@ -408,7 +410,8 @@ WHERE FolderID = {folderID};");
         var output = process.StandardOutput.ReadToEnd();
         var error = process.StandardError.ReadToEnd();
         process.WaitForExit();
-        return new SqlCmdResult(process.ExitCode, output, error);
+        // sqlcmd prints server errors on standard output, so that text is the message when stderr is empty.
+        return new SqlCmdResult(process.ExitCode, output, process.ExitCode != 0 && string.IsNullOrWhiteSpace(error) ? output.Trim() : error);
     }
 
     /// <summary>

@@ -1,9 +1,11 @@
 #!/usr/bin/env bash
-# Builds the program and the tests, then runs every test under Mono (inside Xvfb when there is no display).
+# Builds the program, the stand-ins and the tests, then runs every test under Mono (inside Xvfb when there is no display).
 # Ends with "N passed, N failed" from the runner's own counts; exits non-zero when a test fails.
 set -euo pipefail
 here=$(cd "$(dirname "$0")" && pwd)
+dotnet build "$here/../stubs/sqlcmd/sqlcmd.csproj" -nologo -v q -c Debug
 dotnet build "$here/TalneFen.Tests/TalneFen.Tests.csproj" -nologo -v q -c Debug
+export PATH="$here/../stubs/bin:$PATH"
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 export MONO_IOMAP=all
 xvfb=()
