@@ -828,7 +828,7 @@ public sealed class DocumentLogRepository
         return rows;
     }
 
-    private static SqlConnection CreateConnection()
+    internal static SqlConnection CreateConnection()
     {
         var builder = new SqlConnectionStringBuilder
         {
