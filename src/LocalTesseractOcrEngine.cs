@@ -1,6 +1,7 @@
 using TesseractOCR;
 using TesseractOCR.Enums;
 using TesseractOCR.Pix;
+using Image = TesseractOCR.Pix.Image;
 
 namespace TalneFen;
 
