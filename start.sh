@@ -5,6 +5,7 @@ here=$(cd "$(dirname "$0")" && pwd)
 dotnet build "$here/stubs/sqlcmd/sqlcmd.csproj" -nologo -v q
 dotnet build "$here/src/TalneFen.csproj" -nologo -v q
 export PATH="$here/stubs/bin:$PATH"
+bash "$here/stubs/printer-setup.sh"
 export MONO_IOMAP=all
 xvfb=()
 [ -n "${DISPLAY:-}" ] || xvfb=(xvfb-run -a -s "-screen 0 1600x1000x24")

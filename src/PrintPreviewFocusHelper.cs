@@ -11,6 +11,20 @@ public static class PrintPreviewFocusHelper
     public static void FocusWhenShown(Form preview)
     {
         preview.StartPosition = FormStartPosition.CenterParent;
+        // Mono's preview toolbar leaves its Print button unwired, so there the button prints the previewed pages.
+        if (preview is PrintPreviewDialog dialog)
+        {
+            foreach (var toolBar in dialog.Controls.OfType<ToolBar>())
+            {
+                toolBar.ButtonClick += (_, e) =>
+                {
+                    if (e.Button.Tag is 0 && dialog.Document is not null)
+                    {
+                        PrintPreviewedPages(dialog.Document);
+                    }
+                };
+            }
+        }
 
         preview.Shown += (_, _) =>
         {
@@ -26,5 +40,40 @@ public static class PrintPreviewFocusHelper
                 // Never block printing because focus failed.
             }
         };
+    }
+
+    /// <summary>
+    /// Prints the document's pages as the preview draws them: Mono's printer output loses text laid out in
+    /// rectangles, while its preview images are drawn correctly.
+    /// </summary>
+    public static void PrintPreviewedPages(System.Drawing.Printing.PrintDocument document)
+    {
+        var preview = new System.Drawing.Printing.PreviewPrintController();
+        var previousController = document.PrintController;
+        document.PrintController = preview;
+        try
+        {
+            document.Print();
+        }
+        finally
+        {
+            document.PrintController = previousController;
+        }
+
+        var pages = preview.GetPreviewPageInfo();
+        using var printout = new System.Drawing.Printing.PrintDocument
+        {
+            DocumentName = document.DocumentName,
+            PrinterSettings = document.PrinterSettings,
+            DefaultPageSettings = document.DefaultPageSettings,
+            PrintController = new System.Drawing.Printing.StandardPrintController()
+        };
+        int pageIndex = 0;
+        printout.PrintPage += (_, e) =>
+        {
+            e.Graphics!.DrawImage(pages[pageIndex].Image, 0, 0, e.PageBounds.Width, e.PageBounds.Height);
+            e.HasMorePages = ++pageIndex < pages.Length;
+        };
+        printout.Print();
     }
 }

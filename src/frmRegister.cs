@@ -196,6 +196,9 @@ namespace TalneFen
 
                 // Only edit mode passes the previously loaded record. New entries pass null.
                 documentLogRepository.SaveDocument(record, CurrentMode == RegisterMode.EditRecord ? loadedRecord : null);
+                // The saved values become the loaded record, so a second save finds the row by its new key.
+                if (CurrentMode == RegisterMode.EditRecord)
+                    loadedRecord = record;
                 // Reached only after SaveDocument succeeds, so a failed save keeps the temporary
                 // scan for another attempt.
                 DeleteTemporaryAnalysisFile();
@@ -236,12 +239,11 @@ namespace TalneFen
                         MessageBoxIcon.Information);
                 }
 
-                // The form is cleared and a fresh ID reserved only for new entries. An edited
+                // The form is cleared only for new entries; clearing reserves the next ID. An edited
                 // record stays on screen.
                 if (CurrentMode == RegisterMode.EnterNewRecord)
                 {
                     ClearRecordEntryFields();
-                    txtRegisterID.Text = documentLogRepository.GetNextRecordID().ToString();
                 }
             }
             catch (Exception ex)
@@ -1030,13 +1032,14 @@ namespace TalneFen
                 DataPropertyName = "OriginalFileName",
                 HeaderText = "Electronic File",
                 ReadOnly = true,
-                TrackVisitedState = false,
-                LinkBehavior = LinkBehavior.HoverUnderline,
-                UseColumnTextForLinkValue = false,
                 Visible = visible
             };
 
             grid.Columns.Insert(index, link);
+            // Set once the column is in the grid: Mono's link column reads its grid in these setters.
+            link.TrackVisitedState = false;
+            link.LinkBehavior = LinkBehavior.HoverUnderline;
+            link.UseColumnTextForLinkValue = false;
             link.DisplayIndex = Math.Min(displayIndex, grid.Columns.Count - 1);
         }
 

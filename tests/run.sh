@@ -6,6 +6,7 @@ here=$(cd "$(dirname "$0")" && pwd)
 dotnet build "$here/../stubs/sqlcmd/sqlcmd.csproj" -nologo -v q -c Debug
 dotnet build "$here/TalneFen.Tests/TalneFen.Tests.csproj" -nologo -v q -c Debug
 export PATH="$here/../stubs/bin:$PATH"
+bash "$here/../stubs/printer-setup.sh"
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 export MONO_IOMAP=all
 xvfb=()

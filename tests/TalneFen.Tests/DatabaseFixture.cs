@@ -1,3 +1,5 @@
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace TalneFen.Tests;
 
 /// <summary>
@@ -11,7 +13,7 @@ public sealed class DatabaseFixture
         Environment.SetEnvironmentVariable("SQLSERVER_STANDIN_DATA", DataFolder);
         AppDatabaseConfig.Initialize([]);
         // As at the main menu's start: the document repository creates the circulation table.
-        _ = new DocumentLogRepository();
+        new DocumentLogRepository().SaveDocumentType("LET", "Letter");
     }
 
     public string DataFolder { get; }
@@ -19,7 +21,7 @@ public sealed class DatabaseFixture
     private static int counter;
 
     /// <summary>A code no other test uses, at most ten characters.</summary>
-    public static string UniqueCode(string prefix) => prefix + System.Threading.Interlocked.Increment(ref counter).ToString("D3");
+    public static string UniqueCode(string prefix) => prefix + Interlocked.Increment(ref counter).ToString("D3");
 }
 
 [CollectionDefinition("Database")]

@@ -1,0 +1,195 @@
+using System.Data;
+using System.Drawing.Printing;
+
+namespace TalneFen.Tests;
+
+[Collection("Database")]
+public class DocumentRecordTests
+{
+    private static frmRegister NewRegister(string category, string folder, string subject)
+    {
+        var form = new frmRegister(RegisterMode.EnterNewRecord);
+        form.Show();
+        FormDriver.Call(form, "SelectComboItemByColumn", FormDriver.Field<ComboBox>(form, "cmbCat"), "CategoryCode", category);
+        FormDriver.Call(form, "SelectComboItemByColumn", FormDriver.Field<ComboBox>(form, "cmbFolderNr"), "FolderNumber", folder);
+        FormDriver.Field<TextBox>(form, "txtSubject").Text = subject;
+        FormDriver.Field<ComboBox>(form, "cmbRetention").SelectedIndex = 5;
+        FormDriver.Field<NumericUpDown>(form, "nudPages").Value = 3;
+        return form;
+    }
+
+    private static List<string> Save(frmRegister form, DialogResult answer = DialogResult.No) =>
+        FormDriver.Answering(() => FormDriver.Field<Button>(form, "btnCancel").PerformClick(), answer);
+
+    private static DataRow Saved(string subject) =>
+        new DocumentLogRepository().SearchDocuments(subject, includeArchived: true).Rows.Cast<DataRow>().Single();
+
+    [Fact]
+    public void Logging_a_paper_document_saves_it_and_reserves_the_next_id_once()
+    {
+        string category = DatabaseFixture.UniqueCode("LG");
+        DatabaseTests.AddCategoryWithFolder(category, "001");
+        using var form = NewRegister(category, "001", "Paper log " + category);
+        long id = long.Parse(FormDriver.Field<TextBox>(form, "txtRegisterID").Text);
+
+        var messages = Save(form);
+
+        Assert.Equal(["Document saved. Print the cover page now?"], messages);
+        Assert.Equal(id, Saved("Paper log " + category)["RecordID"]);
+        Assert.Equal((id + 1).ToString(), FormDriver.Field<TextBox>(form, "txtRegisterID").Text);
+    }
+
+    [Fact]
+    public void Saving_without_a_subject_is_refused()
+    {
+        string category = DatabaseFixture.UniqueCode("NS");
+        DatabaseTests.AddCategoryWithFolder(category, "001");
+        using var form = NewRegister(category, "001", string.Empty);
+
+        var messages = Save(form);
+
+        Assert.Equal(["Could not save the document. Subject is required."], messages);
+        Assert.Empty(new DocumentLogRepository().GetDocumentsByFolder(category, "001").Rows);
+    }
+
+    [Fact]
+    public void An_electronic_document_is_copied_into_the_managed_folder()
+    {
+        string category = DatabaseFixture.UniqueCode("EL");
+        DatabaseTests.AddCategoryWithFolder(category, "001");
+        string source = ReadDocumentTests.TempFile(".txt");
+        File.WriteAllText(source, "electronic content");
+        using var form = NewRegister(category, "001", "Electronic " + category);
+        FormDriver.Call(form, "SelectComboItemByColumn", FormDriver.Field<ComboBox>(form, "cmbMediaType"), "MediaTypeCode", "ELECTRONIC");
+        FormDriver.Field<TextBox>(form, "txtElectronicFile").Text = source;
+
+        Save(form, DialogResult.OK);
+
+        var row = Saved("Electronic " + category);
+        Assert.Equal("Managed", row["FileStorageMode"]);
+        Assert.StartsWith(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), (string)row["StoredFilePath"]);
+        Assert.Equal("electronic content", File.ReadAllText((string)row["StoredFilePath"]));
+    }
+
+    [Fact]
+    public void An_edited_record_saved_twice_with_new_dates_stays_one_row()
+    {
+        string category = DatabaseFixture.UniqueCode("ED");
+        DatabaseTests.AddCategoryWithFolder(category, "001");
+        var repository = new DocumentLogRepository();
+        var record = DatabaseTests.NewDocument(repository, category, "001", "Edit twice " + category, new DateTime(2024, 5, 1));
+        repository.SaveDocument(record, null);
+
+        using var form = new frmRegister(RegisterMode.EditRecord, record);
+        form.Show();
+        var date = FormDriver.Field<DateTimePicker>(form, "dtpDocumentDate");
+        date.Checked = true;
+        date.Value = new DateTime(2024, 5, 2);
+        Save(form);
+        date.Value = new DateTime(2024, 5, 3);
+        Save(form);
+
+        var row = Saved("Edit twice " + category);
+        Assert.Equal(new DateTime(2024, 5, 3), row["DocumentDate"]);
+        Assert.Equal(record.RecordID, row["RecordID"]);
+    }
+
+    [Fact]
+    public void The_selector_finds_documents_by_search_text_and_by_criteria()
+    {
+        string category = DatabaseFixture.UniqueCode("SE");
+        DatabaseTests.AddCategoryWithFolder(category, "004", "Tenders");
+        var repository = new DocumentLogRepository();
+        repository.SaveDocument(DatabaseTests.NewDocument(repository, category, "004", "Tender alpha", DateTime.Today), null);
+        repository.SaveDocument(DatabaseTests.NewDocument(repository, category, "004", "Tender beta", DateTime.Today), null);
+
+        using var selector = new frmDocumentLogSelector(RegisterMode.ViewRecord);
+        FormDriver.Field<TextBox>(selector, "txtSearch").Text = category;
+        selector.Show();
+        var grid = FormDriver.Field<DataGridView>(selector, "dgvDocuments");
+        FormDriver.PumpUntil(() => grid.Rows.Count == 2);
+        Assert.Equal(2, grid.Rows.Count);
+
+        var subjectBox = FormDriver.Field<Dictionary<string, Control>>(selector, "criteriaBoxes")["Subject"];
+        Assert.Contains("Tender beta", ((ComboBox)subjectBox).Items.Cast<string>());
+        subjectBox.Text = "BETA";
+        Assert.Equal("Tender beta", Assert.Single(grid.Rows.Cast<DataGridViewRow>()).Cells["Subject"].Value);
+    }
+
+    [Fact]
+    public void Archiving_hides_the_document_and_restoring_shows_it_again()
+    {
+        string category = DatabaseFixture.UniqueCode("AR");
+        DatabaseTests.AddCategoryWithFolder(category, "001");
+        var repository = new DocumentLogRepository();
+        repository.SaveDocument(DatabaseTests.NewDocument(repository, category, "001", "Archive me " + category, DateTime.Today), null);
+        using var selector = new frmDocumentLogSelector(RegisterMode.EditRecord);
+        FormDriver.Field<TextBox>(selector, "txtSearch").Text = "Archive me " + category;
+        selector.Show();
+        var grid = FormDriver.Field<DataGridView>(selector, "dgvDocuments");
+        FormDriver.PumpUntil(() => grid.Rows.Count == 1);
+
+        FormDriver.Answering(() => FormDriver.Field<Button>(selector, "btnArchive").PerformClick(), respond: dialog =>
+        {
+            dialog.Controls.Find("txtArchiveReason", true)[0].Text = "Closed case";
+            dialog.DialogResult = DialogResult.OK;
+        });
+        FormDriver.PumpUntil(() => grid.Rows.Count == 0);
+        Assert.Equal(0, grid.Rows.Count);
+        Assert.Equal("Closed case", Saved("Archive me " + category)["ArchiveReason"]);
+
+        FormDriver.Field<CheckBox>(selector, "chkShowArchived").Checked = true;
+        FormDriver.PumpUntil(() => grid.Rows.Count == 1);
+        var messages = FormDriver.Answering(() => FormDriver.Field<Button>(selector, "btnRestore").PerformClick(), DialogResult.Yes);
+        Assert.Equal(["Restore this document to the active log?"], messages);
+        Assert.Equal(false, Saved("Archive me " + category)["IsArchived"]);
+    }
+
+    [Fact]
+    public void The_cover_sheet_prints_on_one_page_with_the_record()
+    {
+        var document = CoverSheetPrinter.CreatePrintDocument(new CoverSheetData { FileNumber = "ADM-12", RecordID = "77", Pages = 2, DocumentDate = DateTime.Today, Subject = "Cover" });
+        var controller = new PreviewPrintController();
+        document.PrintController = controller;
+        document.Print();
+
+        var page = Assert.Single(controller.GetPreviewPageInfo());
+        using var image = new Bitmap(page.Image);
+        Assert.Contains(Enumerable.Range(0, image.Width / 4).SelectMany(x => Enumerable.Range(0, image.Height / 4).Select(y => image.GetPixel(x * 4, y * 4))), pixel => pixel.R < 128);
+    }
+
+    [Fact]
+    public void The_document_list_prints_every_row_over_several_pages()
+    {
+        var table = new DocumentLogRepository().SearchDocuments(string.Empty, includeArchived: true).Clone();
+        for (int i = 0; i < 120; i++)
+        {
+            table.Rows.Add(i + 1, "CAT", "001", "Folder", "LET", DateTime.Today, DateTime.Today, DateTime.Today, 1, "Origin", "Subject " + i);
+        }
+
+        var document = DocumentListPrinter.CreatePrintDocument(table, new Dictionary<string, string> { ["Category"] = "CAT" });
+        var controller = new PreviewPrintController();
+        document.PrintController = controller;
+        document.Print();
+
+        Assert.InRange(controller.GetPreviewPageInfo().Length, 2, 10);
+    }
+
+    [Fact]
+    public void The_due_list_holds_actions_due_within_thirty_days()
+    {
+        string category = DatabaseFixture.UniqueCode("DU");
+        DatabaseTests.AddCategoryWithFolder(category, "001");
+        var repository = new DocumentLogRepository();
+        var soon = DatabaseTests.NewDocument(repository, category, "001", "Due soon", DateTime.Today);
+        soon.ActionRequiredDate = DateTime.Today.AddDays(10);
+        repository.SaveDocument(soon, null);
+        var later = DatabaseTests.NewDocument(repository, category, "001", "Due later", DateTime.Today);
+        later.ActionRequiredDate = DateTime.Today.AddDays(40);
+        repository.SaveDocument(later, null);
+
+        var due = repository.GetUpcomingActionDocuments().Rows.Cast<DataRow>().Where(row => (string)row["CategoryCode"] == category).ToList();
+
+        Assert.Equal(soon.RecordID, Assert.Single(due)["RecordID"]);
+    }
+}
