@@ -97,7 +97,44 @@ public class ReadDocumentTests
     }
 
     [Fact]
-    public void Accepted_values_are_audited_for_the_record()
+    public void Read_document_in_the_register_fills_the_fields_and_audits_them_on_save()
+    {
+        string category = DatabaseFixture.UniqueCode("RR");
+        DatabaseTests.AddCategoryWithFolder(category, "020", "Harbor Permits");
+        string pdf = TextPdf("Originator: Harbor Master Office", "Document Date: 02/10/2025", "Subject: Mooring permit renewal",
+            $"Category {category} harbor permits");
+        using var form = new frmRegister(RegisterMode.EnterNewRecord);
+        form.Show();
+        FormDriver.Field<TextBox>(form, "txtElectronicFile").Text = pdf;
+        FormDriver.Field<ComboBox>(form, "cmbRetention").SelectedIndex = 5;
+        var subject = FormDriver.Field<TextBox>(form, "txtSubject");
+
+        FormDriver.Answering(() =>
+        {
+            // As Browse does once a file is chosen.
+            FormDriver.Field<Button>(form, "btnAnalyzeDocument").Enabled = true;
+            FormDriver.Field<Button>(form, "btnAnalyzeDocument").PerformClick();
+            FormDriver.PumpUntil(() => subject.Text.Length > 0);
+        }, respond: review => ((Button)review.Controls.Find("btnOk", true)[0]).PerformClick());
+        Assert.Equal("Harbor Master Office", FormDriver.Field<ComboBox>(form, "txtDocumentFrom").Text);
+        Assert.Equal(new DateTime(2025, 2, 10), FormDriver.Field<DateTimePicker>(form, "dtpDocumentDate").Value.Date);
+        long recordId = long.Parse(FormDriver.Field<TextBox>(form, "txtRegisterID").Text);
+        FormDriver.Answering(() => FormDriver.Field<Button>(form, "btnCancel").PerformClick(), DialogResult.No);
+
+        using var connection = DocumentLogRepository.CreateConnection();
+        using var command = connection.CreateCommand();
+        command.CommandText = "SELECT FieldName FROM dbo.tblDocumentAnalysisAudit WHERE RegistrationNr = @RegistrationNr ORDER BY FieldName;";
+        command.Parameters.AddWithValue("@RegistrationNr", recordId);
+        connection.Open();
+        using var reader = command.ExecuteReader();
+        var fields = new List<string>();
+        while (reader.Read()) fields.Add(reader.GetString(0));
+        Assert.Contains("Subject", fields);
+        Assert.Contains("Folder", fields);
+    }
+
+    [Fact]
+    public void Only_extracted_and_suggested_values_are_audited_with_their_user_and_confidence()
     {
         new DocumentAnalysisAuditRepository().SaveAcceptedValues(9001,
         [
