@@ -1,6 +1,4 @@
 using System.Data;
-using System.Globalization;
-using Microsoft.Data.SqlClient;
 
 namespace TalneFen;
 
@@ -14,44 +12,16 @@ internal sealed class IssuedLicenseRepository
 
     public DataTable GetIssuedLicenses()
     {
-        var table = new DataTable
-        {
-            Columns =
-            {
-                { "IssuedLicenseID", typeof(int) },
-                { "RegisteredOwner", typeof(string) },
-                { "CustomerNumber", typeof(int) },
-                { "LicenseType", typeof(string) },
-                { "TrialDays", typeof(int) },
-                { "IssueDate", typeof(DateTime) },
-                { "SerialNumber", typeof(string) },
-                { "UnlockKey", typeof(string) },
-                { "Notes", typeof(string) }
-            }
-        };
-
-        Run("""
+        EnsureTable();
+        return SqlQuery.Table("""
             SELECT IssuedLicenseID, RegisteredOwner, CustomerNumber, LicenseType, TrialDays,
                    CONVERT(varchar(10), IssueDate, 23), SerialNumber, UnlockKey, ISNULL(Notes, '')
             FROM dbo.tblIssuedLicenses
             ORDER BY IssueDate DESC, IssuedLicenseID DESC;
-            """, null, reader =>
-        {
-            while (reader.Read())
-            {
-                table.Rows.Add(
-                    reader.GetInt32(0),
-                    reader.GetString(1),
-                    reader.GetInt32(2),
-                    reader.GetString(3),
-                    reader.IsDBNull(4) ? DBNull.Value : reader.GetInt32(4),
-                    DateTime.ParseExact(reader.GetString(5), "yyyy-MM-dd", CultureInfo.InvariantCulture),
-                    reader.GetString(6),
-                    reader.GetString(7),
-                    reader.GetString(8));
-            }
-        });
-        return table;
+            """, null,
+            ("IssuedLicenseID", typeof(int)), ("RegisteredOwner", typeof(string)), ("CustomerNumber", typeof(int)),
+            ("LicenseType", typeof(string)), ("TrialDays", typeof(int)), ("IssueDate", typeof(DateTime)),
+            ("SerialNumber", typeof(string)), ("UnlockKey", typeof(string)), ("Notes", typeof(string)));
     }
 
     /// <summary>
@@ -67,7 +37,8 @@ internal sealed class IssuedLicenseRepository
         int trialDays,
         int? issuedLicenseId)
     {
-        Run("""
+        EnsureTable();
+        SqlQuery.Execute("""
             IF @IssuedLicenseID IS NULL AND NOT EXISTS (SELECT 1 FROM dbo.tblIssuedLicenses WHERE SerialNumber = @SerialNumber)
                 INSERT INTO dbo.tblIssuedLicenses
                     (RegisteredOwner, CustomerNumber, LicenseType, TrialDays, IssueDate, SerialNumber, UnlockKey, Notes)
@@ -85,36 +56,18 @@ internal sealed class IssuedLicenseRepository
                     Notes = @Notes
                 WHERE IssuedLicenseID = @IssuedLicenseID
                    OR (@IssuedLicenseID IS NULL AND SerialNumber = @SerialNumber);
-            """, command =>
+            """, new Dictionary<string, object?>
         {
-            command.Parameters.AddWithValue("@IssuedLicenseID", (object?)issuedLicenseId ?? DBNull.Value);
-            command.Parameters.AddWithValue("@RegisteredOwner", license.RegisteredOwner);
-            command.Parameters.AddWithValue("@CustomerNumber", customerNumber);
-            command.Parameters.AddWithValue("@LicenseType", licenseType);
-            command.Parameters.AddWithValue("@TrialDays", licenseType == LicenseService.TrialLicenseType ? trialDays : (object)DBNull.Value);
-            command.Parameters.AddWithValue("@IssueDate", issueDate.Date);
-            command.Parameters.AddWithValue("@SerialNumber", license.SerialNumber);
-            command.Parameters.AddWithValue("@UnlockKey", license.UnlockKey);
-            command.Parameters.AddWithValue("@Notes", string.IsNullOrWhiteSpace(notes) ? DBNull.Value : notes);
-        }, null);
-    }
-
-    private static void Run(string sql, Action<SqlCommand>? addParameters, Action<SqlDataReader>? read)
-    {
-        EnsureTable();
-        using var connection = DocumentLogRepository.CreateConnection();
-        using var command = connection.CreateCommand();
-        command.CommandText = sql;
-        addParameters?.Invoke(command);
-        connection.Open();
-        if (read is null)
-        {
-            command.ExecuteNonQuery();
-            return;
-        }
-
-        using var reader = command.ExecuteReader();
-        read(reader);
+            ["@IssuedLicenseID"] = issuedLicenseId,
+            ["@RegisteredOwner"] = license.RegisteredOwner,
+            ["@CustomerNumber"] = customerNumber,
+            ["@LicenseType"] = licenseType,
+            ["@TrialDays"] = licenseType == LicenseService.TrialLicenseType ? trialDays : null,
+            ["@IssueDate"] = issueDate.Date,
+            ["@SerialNumber"] = license.SerialNumber,
+            ["@UnlockKey"] = license.UnlockKey,
+            ["@Notes"] = string.IsNullOrWhiteSpace(notes) ? null : notes
+        });
     }
 
     private static void EnsureTable()
@@ -126,9 +79,7 @@ internal sealed class IssuedLicenseRepository
                 return;
             }
 
-            using var connection = DocumentLogRepository.CreateConnection();
-            using var command = connection.CreateCommand();
-            command.CommandText = """
+            SqlQuery.Execute("""
                 IF OBJECT_ID('dbo.tblIssuedLicenses', 'U') IS NULL
                 BEGIN
                     CREATE TABLE dbo.tblIssuedLicenses
@@ -144,9 +95,7 @@ internal sealed class IssuedLicenseRepository
                         Notes nvarchar(1000) NULL
                     );
                 END;
-                """;
-            connection.Open();
-            command.ExecuteNonQuery();
+                """, null);
             tableEnsured = true;
         }
     }

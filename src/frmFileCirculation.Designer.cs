@@ -157,7 +157,8 @@ namespace TalneFen
 
             textBox1.Location = new Point(806, 27);
             textBox1.Size = new Size(290, 28);
-            textBox1.PlaceholderText = "ID, subject, origin, or file name";
+            // net48 text boxes have no placeholder text, so the hint is kept as the accessible description.
+            textBox1.AccessibleDescription = "ID, subject, origin, or file name";
 
             btnSearch.Location = new Point(1108, 24);
             btnSearch.Size = new Size(94, 32);

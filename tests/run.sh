@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
-# Builds the program, the stand-ins and the tests, then runs every test under Mono (inside Xvfb when there is no display).
-# Ends with "N passed, N failed" from the runner's own counts; exits non-zero when a test fails.
+# Builds the program, the stand-ins and the tests, then runs every test under Mono (inside Xvfb when there is no
+# display). Ends with "N passed, N failed" from the runner's own counts; exits non-zero when a test fails.
 set -euo pipefail
 here=$(cd "$(dirname "$0")" && pwd)
 dotnet build "$here/../stubs/sqlcmd/sqlcmd.csproj" -nologo -v q -c Debug
@@ -9,10 +9,17 @@ export PATH="$here/../stubs/bin:$PATH"
 bash "$here/../stubs/printer-setup.sh"
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 export MONO_IOMAP=all
-xvfb=()
-[ -n "${DISPLAY:-}" ] || xvfb=(xvfb-run -a -s "-screen 0 1600x1000x24")
+if [ -z "${DISPLAY:-}" ]; then
+    display=90
+    while [ -e "/tmp/.X11-unix/X$display" ] || [ -e "/tmp/.X$display-lock" ]; do display=$((display + 1)); done
+    Xvfb ":$display" -screen 0 1600x1000x24 -nolisten tcp >/dev/null 2>&1 &
+    xvfb_pid=$!
+    trap 'kill "$xvfb_pid" 2>/dev/null || true' EXIT
+    for _ in $(seq 1 100); do [ -e "/tmp/.X11-unix/X$display" ] && break; sleep 0.1; done
+    export DISPLAY=":$display"
+fi
 set +e
-"${xvfb[@]}" mono "$runner" "$here/TalneFen.Tests/bin/Debug/net48/TalneFen.Tests.dll" -noshadow "$@" | tee /tmp/talnefen-tests.log
+mono "$runner" "$here/TalneFen.Tests/bin/Debug/net48/TalneFen.Tests.dll" -noshadow "$@" | tee /tmp/talnefen-tests.log
 status=${PIPESTATUS[0]}
 set -e
 summary=$(grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+, Skipped: [0-9]+" /tmp/talnefen-tests.log | tail -1)

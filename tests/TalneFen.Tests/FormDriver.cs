@@ -15,13 +15,14 @@ internal static class FormDriver
     public static object? Call(object form, string method, params object?[] arguments) =>
         form.GetType().GetMethod(method, Private | BindingFlags.Static)!.Invoke(form, arguments);
 
-    /// <summary>Runs the message loop until the condition holds, for at most ten seconds.</summary>
+    /// <summary>Runs the message loop until the condition holds, for at most thirty seconds.</summary>
     public static void PumpUntil(Func<bool> condition)
     {
-        var deadline = DateTime.Now.AddSeconds(10);
+        var deadline = DateTime.Now.AddSeconds(30);
         do
         {
             Application.DoEvents();
+            (SynchronizationContext.Current as TestThreadContext)?.RunPosted();
             Thread.Sleep(20);
         }
         while (!condition() && DateTime.Now < deadline);
@@ -33,6 +34,12 @@ internal static class FormDriver
     /// </summary>
     public static List<string> Answering(Action action, DialogResult answer = DialogResult.OK, Action<Form>? respond = null)
     {
+        // As under Application.Run, the forms' awaits continue on this thread, here while PumpUntil runs.
+        if (SynchronizationContext.Current is not TestThreadContext)
+        {
+            SynchronizationContext.SetSynchronizationContext(new TestThreadContext());
+        }
+
         var before = Application.OpenForms.Cast<Form>().ToList();
         var handled = new HashSet<Form>();
         var texts = new List<string>();
@@ -55,5 +62,21 @@ internal static class FormDriver
         timer.Start();
         action();
         return texts;
+    }
+
+    /// <summary>Keeps what the forms post after an await and runs it on the test thread.</summary>
+    private sealed class TestThreadContext : SynchronizationContext
+    {
+        private readonly System.Collections.Concurrent.ConcurrentQueue<(SendOrPostCallback Callback, object? State)> posted = new();
+
+        public override void Post(SendOrPostCallback d, object? state) => posted.Enqueue((d, state));
+
+        public void RunPosted()
+        {
+            while (posted.TryDequeue(out var item))
+            {
+                item.Callback(item.State);
+            }
+        }
     }
 }

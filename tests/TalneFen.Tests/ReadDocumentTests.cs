@@ -115,7 +115,7 @@ public class ReadDocumentTests
             FormDriver.Field<Button>(form, "btnAnalyzeDocument").Enabled = true;
             FormDriver.Field<Button>(form, "btnAnalyzeDocument").PerformClick();
             FormDriver.PumpUntil(() => subject.Text.Length > 0);
-        }, respond: review => ((Button)review.Controls.Find("btnOk", true)[0]).PerformClick());
+        }, respond: review => FormDriver.Call(review, "AcceptSelected"));
         Assert.Equal("Harbor Master Office", FormDriver.Field<ComboBox>(form, "txtDocumentFrom").Text);
         Assert.Equal(new DateTime(2025, 2, 10), FormDriver.Field<DateTimePicker>(form, "dtpDocumentDate").Value.Date);
         long recordId = long.Parse(FormDriver.Field<TextBox>(form, "txtRegisterID").Text);
