@@ -30,4 +30,59 @@ public sealed class ClassificationRepository
             ("MediaTypeCode", typeof(string)), ("MediaTypeName", typeof(string)), ("IsElectronic", typeof(bool)),
             ("IsActive", typeof(bool)), ("Notes", typeof(string)));
     }
+
+    /// <summary>A null id adds the collection; otherwise that collection is updated.</summary>
+    public void SaveCollection(int? collectionID, string collectionCode, string collectionName, bool isActive, string notes)
+    {
+        SqlQuery.Execute("""
+            IF @CollectionID IS NULL
+                INSERT INTO dbo.Collections (CollectionCode, CollectionName, IsActive, Notes)
+                VALUES (@CollectionCode, @CollectionName, @IsActive, @Notes);
+            ELSE
+                UPDATE dbo.Collections
+                SET CollectionCode = @CollectionCode, CollectionName = @CollectionName, IsActive = @IsActive, Notes = @Notes
+                WHERE CollectionID = @CollectionID;
+            """, new Dictionary<string, object?>
+        {
+            ["@CollectionID"] = collectionID,
+            ["@CollectionCode"] = collectionCode.Trim().ToUpperInvariant(),
+            ["@CollectionName"] = collectionName.Trim(),
+            ["@IsActive"] = isActive ? 1 : 0,
+            ["@Notes"] = string.IsNullOrWhiteSpace(notes) ? null : notes.Trim()
+        });
+    }
+
+    public void SetCollectionActive(int collectionID, bool isActive)
+    {
+        SqlQuery.Execute("UPDATE dbo.Collections SET IsActive = @IsActive WHERE CollectionID = @CollectionID;",
+            new Dictionary<string, object?> { ["@CollectionID"] = collectionID, ["@IsActive"] = isActive ? 1 : 0 });
+    }
+
+    /// <summary>Adds the media type, or updates the one with that code.</summary>
+    public void SaveMediaType(string mediaTypeCode, string mediaTypeName, bool isElectronic, bool isActive, string notes)
+    {
+        SqlQuery.Execute("""
+            MERGE dbo.MediaTypes AS target
+            USING (SELECT @MediaTypeCode AS MediaTypeCode, @MediaTypeName AS MediaTypeName, @IsElectronic AS IsElectronic, @IsActive AS IsActive, @Notes AS Notes) AS source
+                ON target.MediaTypeCode = source.MediaTypeCode
+            WHEN MATCHED THEN
+                UPDATE SET MediaTypeName = source.MediaTypeName, IsElectronic = source.IsElectronic, IsActive = source.IsActive, Notes = source.Notes
+            WHEN NOT MATCHED BY TARGET THEN
+                INSERT (MediaTypeCode, MediaTypeName, IsElectronic, IsActive, Notes)
+                VALUES (source.MediaTypeCode, source.MediaTypeName, source.IsElectronic, source.IsActive, source.Notes);
+            """, new Dictionary<string, object?>
+        {
+            ["@MediaTypeCode"] = mediaTypeCode.Trim().ToUpperInvariant(),
+            ["@MediaTypeName"] = mediaTypeName.Trim(),
+            ["@IsElectronic"] = isElectronic ? 1 : 0,
+            ["@IsActive"] = isActive ? 1 : 0,
+            ["@Notes"] = string.IsNullOrWhiteSpace(notes) ? null : notes.Trim()
+        });
+    }
+
+    public void SetMediaTypeActive(string mediaTypeCode, bool isActive)
+    {
+        SqlQuery.Execute("UPDATE dbo.MediaTypes SET IsActive = @IsActive WHERE MediaTypeCode = @MediaTypeCode;",
+            new Dictionary<string, object?> { ["@MediaTypeCode"] = mediaTypeCode, ["@IsActive"] = isActive ? 1 : 0 });
+    }
 }

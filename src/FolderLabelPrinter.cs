@@ -378,16 +378,16 @@ public static class FolderLabelPrinter
 
         private static int GetInt(string key, int defaultValue)
         {
-            // An unparsable stored value falls back to the default. The default is written and
-            // parsed with the current culture, so it reads back.
-            return int.TryParse(CustomerSettingsRepository.GetSettingValue(key, defaultValue.ToString()), out int value)
+            // An unparsable stored value falls back to the default. Values are written and parsed
+            // with the invariant culture, as FolderLabelPrintOptionsDialog writes them.
+            return int.TryParse(CustomerSettingsRepository.GetSettingValue(key, defaultValue.ToString(System.Globalization.CultureInfo.InvariantCulture)), System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out int value)
                 ? value
                 : defaultValue;
         }
 
         private static decimal GetDecimal(string key, decimal defaultValue)
         {
-            return decimal.TryParse(CustomerSettingsRepository.GetSettingValue(key, defaultValue.ToString()), out decimal value)
+            return decimal.TryParse(CustomerSettingsRepository.GetSettingValue(key, defaultValue.ToString(System.Globalization.CultureInfo.InvariantCulture)), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out decimal value)
                 ? value
                 : defaultValue;
         }

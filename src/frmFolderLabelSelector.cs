@@ -523,14 +523,14 @@ public sealed class frmFolderLabelSelector : Form
         return new Dictionary<string, string>
         {
             ["LabelSheet"] = labelSheet,
-            ["LabelRows"] = rows.ToString(),
-            ["LabelColumns"] = columns.ToString(),
-            ["LabelTopMargin"] = topMargin.ToString(),
-            ["LabelLeftMargin"] = leftMargin.ToString(),
-            ["LabelWidth"] = labelWidth.ToString(),
-            ["LabelHeight"] = labelHeight.ToString(),
-            ["LabelHorizontalGap"] = horizontalGap.ToString(),
-            ["LabelVerticalGap"] = verticalGap.ToString()
+            ["LabelRows"] = rows.ToString(System.Globalization.CultureInfo.InvariantCulture),
+            ["LabelColumns"] = columns.ToString(System.Globalization.CultureInfo.InvariantCulture),
+            ["LabelTopMargin"] = topMargin.ToString(System.Globalization.CultureInfo.InvariantCulture),
+            ["LabelLeftMargin"] = leftMargin.ToString(System.Globalization.CultureInfo.InvariantCulture),
+            ["LabelWidth"] = labelWidth.ToString(System.Globalization.CultureInfo.InvariantCulture),
+            ["LabelHeight"] = labelHeight.ToString(System.Globalization.CultureInfo.InvariantCulture),
+            ["LabelHorizontalGap"] = horizontalGap.ToString(System.Globalization.CultureInfo.InvariantCulture),
+            ["LabelVerticalGap"] = verticalGap.ToString(System.Globalization.CultureInfo.InvariantCulture)
         };
     }
 
