@@ -1,0 +1,122 @@
+using System.Data;
+using System.Drawing.Printing;
+using System.Globalization;
+using System.Reflection;
+
+namespace TalneFen.Tests;
+
+[Collection("Database")]
+public class LabelAndStampTests
+{
+    private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
+
+    private static PreviewPageInfo[] Pages(PrintDocument document)
+    {
+        var controller = new PreviewPrintController();
+        document.PrintController = controller;
+        document.Print();
+        return controller.GetPreviewPageInfo();
+    }
+
+    private static bool HasInk(Image page)
+    {
+        using var bitmap = new Bitmap(page);
+        return Enumerable.Range(0, bitmap.Width / 5).SelectMany(x => Enumerable.Range(0, bitmap.Height / 5).Select(y => bitmap.GetPixel(x * 5, y * 5)))
+            .Any(pixel => pixel.A > 0 && pixel.R < 128);
+    }
+
+    [Fact]
+    public void Folder_labels_fill_the_sheet_thirty_to_a_page()
+    {
+        var labels = Enumerable.Range(1, 31).Select(i => new FolderLabelData { Category = "ADM", FileNumber = "ADM-" + i, FileName = "Folder " + i, TopFontSizePoints = 12, BottomFontSizePoints = 10 }).ToList();
+
+        var pages = Pages(FolderLabelPrinter.CreatePrintDocument(labels));
+
+        Assert.Equal(2, pages.Length);
+        Assert.True(HasInk(pages[1].Image));
+    }
+
+    [Fact]
+    public void Label_layout_numbers_read_back_under_a_comma_decimal_culture()
+    {
+        var culture = Thread.CurrentThread.CurrentCulture;
+        try
+        {
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("it-IT");
+            new CustomerSettingsRepository().SaveSettings(new Dictionary<string, string> { ["LabelTopMargin"] = "0.44" });
+            var settings = typeof(FolderLabelPrinter).GetNestedType("LabelSheetSettings", BindingFlags.NonPublic)!.GetMethod("Load")!.Invoke(null, null)!;
+
+            Assert.Equal(44f, (float)settings.GetType().GetProperty("TopMargin")!.GetValue(settings)!, 3);
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
+    public void Ticked_documents_go_into_a_new_archive_container_whose_label_prints()
+    {
+        string category = DatabaseFixture.UniqueCode("AC");
+        DatabaseTests.AddCategoryWithFolder(category, "001", "Old Permits");
+        var documents = new DocumentLogRepository();
+        for (int i = 0; i < 3; i++) documents.SaveDocument(DatabaseTests.NewDocument(documents, category, "001", $"Container doc {i}", DateTime.Today), null);
+        using var form = new frmArchiveLabelSelector();
+        FormDriver.Field<TextBox>(form, "txtSearch").Text = category;
+        FormDriver.Field<CheckBox>(form, "chkIncludeActive").Checked = true;
+        form.Show();
+        var grid = FormDriver.Field<DataGridView>(form, "dgvCandidates");
+        FormDriver.PumpUntil(() => grid.Rows.Count == 3);
+        foreach (DataRow row in ((DataTable)grid.DataSource).Rows) row["Select"] = true;
+        FormDriver.Field<TextBox>(form, "txtArchiveReason").Text = "Closed permits";
+
+        var shown = new List<string>();
+        FormDriver.Answering(() => FormDriver.Call(form, "AssignNewContainer"), respond: dialog =>
+        {
+            shown.Add(dialog.Name);
+            dialog.DialogResult = DialogResult.Cancel;
+        });
+
+        Assert.Equal(["ArchiveLabelPrintOptionsDialog"], shown);
+        long container = (long)FormDriver.Field<NumericUpDown>(form, "nudContainerID").Value;
+        var group = documents.GetArchiveGroupDocuments(container).Rows.Cast<DataRow>().ToList();
+        Assert.Equal(3, group.Count);
+        Assert.All(group, row => Assert.Equal("Closed permits", row["ArchiveReason"]));
+
+        var label = new ArchiveContainerLabelData
+        {
+            ArchiveRecordID = container,
+            ArchivedDate = DateTime.Today,
+            Documents = group.Select(row => new ArchiveLabelData { RecordID = row["RecordID"].ToString()!, Subject = (string)row["Subject"] }).ToList()
+        };
+        var document = (PrintDocument)typeof(ArchiveLabelPrinter).GetMethod("CreatePrintDocument", Private)!.Invoke(null, [label, new ArchiveLabelPrintOptions()])!;
+        Assert.True(HasInk(Assert.Single(Pages(document)).Image));
+    }
+
+    [Fact]
+    public void A_new_container_with_nothing_ticked_is_refused()
+    {
+        using var form = new frmArchiveLabelSelector();
+        form.Show();
+
+        var messages = FormDriver.Answering(() => FormDriver.Call(form, "AssignNewContainer"));
+
+        Assert.Equal(["Tick at least one document for the new container."], messages);
+    }
+
+    [Theory]
+    [InlineData("Notary")]
+    [InlineData("CertifiedCopy")]
+    [InlineData("TaxDocument")]
+    [InlineData("CorporateSeal")]
+    public void Each_stamp_purpose_saves_its_defaults_and_prints_one_page(string purpose)
+    {
+        using var form = new frmNotaryStamp(purpose);
+        form.Show();
+        FormDriver.Answering(() => FormDriver.Call(form, "SaveSettings"));
+        var data = (NotaryStampData)FormDriver.Call(form, "BuildStampData")!;
+
+        Assert.True(HasInk(Assert.Single(Pages(NotaryStampPrinter.CreatePrintDocument(data))).Image));
+        Assert.Contains(new CustomerSettingsRepository().GetSettings().Keys, key => key.Contains(purpose) || purpose == "Notary");
+    }
+}
