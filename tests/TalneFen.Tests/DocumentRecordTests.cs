@@ -95,6 +95,30 @@ public class DocumentRecordTests
     }
 
     [Fact]
+    public void View_mode_steps_through_the_found_records_read_only()
+    {
+        string category = DatabaseFixture.UniqueCode("VW");
+        DatabaseTests.AddCategoryWithFolder(category, "001");
+        var repository = new DocumentLogRepository();
+        var records = new[] { "First viewed", "Second viewed" }.Select(subject =>
+        {
+            var record = DatabaseTests.NewDocument(repository, category, "001", subject, DateTime.Today);
+            repository.SaveDocument(record, null);
+            return record;
+        }).ToList();
+
+        using var form = new frmRegister(RegisterMode.ViewRecord, records[0], records, 0);
+        form.Show();
+        var subject = FormDriver.Field<TextBox>(form, "txtSubject");
+        Assert.Equal("First viewed", subject.Text);
+        FormDriver.Call(form, "MoveSearchResult", 1);
+
+        Assert.Equal("Second viewed", subject.Text);
+        Assert.True(subject.ReadOnly || !subject.Enabled);
+        Assert.Equal("View Record 2 of 2", FormDriver.Field<Label>(form, "lblMainMenuTitle").Text);
+    }
+
+    [Fact]
     public void The_selector_finds_documents_by_search_text_and_by_criteria()
     {
         string category = DatabaseFixture.UniqueCode("SE");

@@ -157,4 +157,16 @@ public class StartupTests
             CurrentUserSession.SignOut();
         }
     }
+
+    [Fact]
+    public void Help_opens_the_manual_at_the_screens_topic()
+    {
+        using var help = new frmHelp("Users, Passwords, and Roles");
+        help.Show();
+        var manual = FormDriver.Field<RichTextBox>(help, "rtbManual");
+
+        Assert.Contains("Startup / ID Screen", manual.Text);
+        Assert.Equal(manual.Text.IndexOf("Users, Passwords, and Roles", StringComparison.Ordinal), manual.SelectionStart);
+        Assert.True(manual.SelectionStart > 0);
+    }
 }
