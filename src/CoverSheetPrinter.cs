@@ -10,23 +10,7 @@ public static class CoverSheetPrinter
     /// <summary>Reports its own errors, so a caller's save is never mistaken for a failure.</summary>
     public static void ShowPreview(IWin32Window owner, CoverSheetData data)
     {
-        try
-        {
-            using var document = CreatePrintDocument(data);
-            using var previewDialog = new PrintPreviewDialog
-            {
-                Document = document,
-                Text = "Cover Page Preview",
-                WindowState = FormWindowState.Maximized,
-            };
-
-            PrintPreviewFocusHelper.FocusWhenShown(previewDialog);
-            previewDialog.ShowDialog(owner);
-        }
-        catch (Exception ex)
-        {
-            MessageBox.Show(owner, "Could not print the cover page. " + ex.Message, "Cover Page", MessageBoxButtons.OK, MessageBoxIcon.Error);
-        }
+        PrintPreviewFocusHelper.ShowPreview(owner, () => CreatePrintDocument(data), "Cover Page Preview", "Could not print the cover page.");
     }
 
     internal static PrintDocument CreatePrintDocument(CoverSheetData data)

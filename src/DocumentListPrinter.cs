@@ -15,23 +15,7 @@ public static class DocumentListPrinter
 
     public static void ShowPreview(IWin32Window owner, DataTable documents, IReadOnlyDictionary<string, string> criteria)
     {
-        try
-        {
-            using var document = CreatePrintDocument(documents, criteria);
-            using var previewDialog = new PrintPreviewDialog
-            {
-                Document = document,
-                Text = "Document List Preview",
-                WindowState = FormWindowState.Maximized,
-            };
-
-            PrintPreviewFocusHelper.FocusWhenShown(previewDialog);
-            previewDialog.ShowDialog(owner);
-        }
-        catch (Exception ex)
-        {
-            MessageBox.Show(owner, "Could not print the document list. " + ex.Message, "Document List", MessageBoxButtons.OK, MessageBoxIcon.Error);
-        }
+        PrintPreviewFocusHelper.ShowPreview(owner, () => CreatePrintDocument(documents, criteria), "Document List Preview", "Could not print the document list.");
     }
 
     internal static PrintDocument CreatePrintDocument(DataTable documents, IReadOnlyDictionary<string, string> criteria)

@@ -8,8 +8,6 @@ namespace TalneFen;
 /// </summary>
 public sealed class EmployeeRepository
 {
-    private static readonly object EnsureLock = new();
-    private static bool tableEnsured;
 
     public DataTable GetEmployees()
     {
@@ -103,34 +101,25 @@ public sealed class EmployeeRepository
 
     private static void EnsureTable()
     {
-        lock (EnsureLock)
-        {
-            if (tableEnsured)
-            {
-                return;
-            }
-
-            SqlQuery.Execute("""
-                IF OBJECT_ID('dbo.tblEmployees', 'U') IS NULL
-                BEGIN
-                    CREATE TABLE dbo.tblEmployees
-                    (
-                        EmployeeID int IDENTITY(1,1) NOT NULL CONSTRAINT PK_tblEmployees PRIMARY KEY,
-                        EmployeeCode nvarchar(20) NULL,
-                        FirstName nvarchar(80) NULL,
-                        LastName nvarchar(80) NULL,
-                        DisplayName nvarchar(150) NOT NULL,
-                        Department nvarchar(100) NULL,
-                        Phone nvarchar(50) NULL,
-                        Email nvarchar(150) NULL,
-                        IsActive bit NOT NULL CONSTRAINT DF_tblEmployees_IsActive DEFAULT (1),
-                        Notes nvarchar(max) NULL,
-                        CreatedDate datetime2 NOT NULL CONSTRAINT DF_tblEmployees_CreatedDate DEFAULT (SYSDATETIME()),
-                        ModifiedDate datetime2 NULL
-                    );
-                END;
-                """, null);
-            tableEnsured = true;
-        }
+        SqlQuery.EnsureOnce("""
+            IF OBJECT_ID('dbo.tblEmployees', 'U') IS NULL
+            BEGIN
+                CREATE TABLE dbo.tblEmployees
+                (
+                    EmployeeID int IDENTITY(1,1) NOT NULL CONSTRAINT PK_tblEmployees PRIMARY KEY,
+                    EmployeeCode nvarchar(20) NULL,
+                    FirstName nvarchar(80) NULL,
+                    LastName nvarchar(80) NULL,
+                    DisplayName nvarchar(150) NOT NULL,
+                    Department nvarchar(100) NULL,
+                    Phone nvarchar(50) NULL,
+                    Email nvarchar(150) NULL,
+                    IsActive bit NOT NULL CONSTRAINT DF_tblEmployees_IsActive DEFAULT (1),
+                    Notes nvarchar(max) NULL,
+                    CreatedDate datetime2 NOT NULL CONSTRAINT DF_tblEmployees_CreatedDate DEFAULT (SYSDATETIME()),
+                    ModifiedDate datetime2 NULL
+                );
+            END;
+            """);
     }
 }

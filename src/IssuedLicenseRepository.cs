@@ -7,8 +7,6 @@ namespace TalneFen;
 /// </summary>
 internal sealed class IssuedLicenseRepository
 {
-    private static readonly object EnsureLock = new();
-    private static bool tableEnsured;
 
     public DataTable GetIssuedLicenses()
     {
@@ -72,31 +70,22 @@ internal sealed class IssuedLicenseRepository
 
     private static void EnsureTable()
     {
-        lock (EnsureLock)
-        {
-            if (tableEnsured)
-            {
-                return;
-            }
-
-            SqlQuery.Execute("""
-                IF OBJECT_ID('dbo.tblIssuedLicenses', 'U') IS NULL
-                BEGIN
-                    CREATE TABLE dbo.tblIssuedLicenses
-                    (
-                        IssuedLicenseID int IDENTITY(1,1) NOT NULL CONSTRAINT PK_tblIssuedLicenses PRIMARY KEY,
-                        RegisteredOwner nvarchar(250) NOT NULL,
-                        CustomerNumber int NOT NULL,
-                        LicenseType varchar(10) NOT NULL,
-                        TrialDays int NULL,
-                        IssueDate date NOT NULL,
-                        SerialNumber varchar(40) NOT NULL CONSTRAINT UQ_tblIssuedLicenses_SerialNumber UNIQUE,
-                        UnlockKey varchar(40) NOT NULL,
-                        Notes nvarchar(1000) NULL
-                    );
-                END;
-                """, null);
-            tableEnsured = true;
-        }
+        SqlQuery.EnsureOnce("""
+            IF OBJECT_ID('dbo.tblIssuedLicenses', 'U') IS NULL
+            BEGIN
+                CREATE TABLE dbo.tblIssuedLicenses
+                (
+                    IssuedLicenseID int IDENTITY(1,1) NOT NULL CONSTRAINT PK_tblIssuedLicenses PRIMARY KEY,
+                    RegisteredOwner nvarchar(250) NOT NULL,
+                    CustomerNumber int NOT NULL,
+                    LicenseType varchar(10) NOT NULL,
+                    TrialDays int NULL,
+                    IssueDate date NOT NULL,
+                    SerialNumber varchar(40) NOT NULL CONSTRAINT UQ_tblIssuedLicenses_SerialNumber UNIQUE,
+                    UnlockKey varchar(40) NOT NULL,
+                    Notes nvarchar(1000) NULL
+                );
+            END;
+            """);
     }
 }

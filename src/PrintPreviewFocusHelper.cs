@@ -43,6 +43,30 @@ public static class PrintPreviewFocusHelper
     }
 
     /// <summary>
+    /// Shows the document in a maximized print preview; a failure is reported with the given text, not thrown.
+    /// </summary>
+    public static void ShowPreview(IWin32Window owner, Func<System.Drawing.Printing.PrintDocument> createDocument, string title, string failure)
+    {
+        try
+        {
+            using var document = createDocument();
+            using var previewDialog = new PrintPreviewDialog
+            {
+                Document = document,
+                Text = title,
+                WindowState = FormWindowState.Maximized,
+            };
+
+            FocusWhenShown(previewDialog);
+            previewDialog.ShowDialog(owner);
+        }
+        catch (Exception ex)
+        {
+            MessageBox.Show(owner, failure + " " + ex.Message, title, MessageBoxButtons.OK, MessageBoxIcon.Error);
+        }
+    }
+
+    /// <summary>
     /// Prints the document's pages as the preview draws them: Mono's printer output loses text laid out in
     /// rectangles, while its preview images are drawn correctly.
     /// </summary>

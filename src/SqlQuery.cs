@@ -9,6 +9,8 @@ namespace TalneFen;
 /// </summary>
 internal static class SqlQuery
 {
+    private static readonly HashSet<string> EnsuredBatches = new(StringComparer.Ordinal);
+
     /// <summary>
     /// Fills a table from the batch's first result set, in column order: bit columns come as 1/0, dates as
     /// yyyy-MM-dd text, and each value is converted to its column's type.
@@ -32,6 +34,19 @@ internal static class SqlQuery
     }
 
     public static void Execute(string sql, IReadOnlyDictionary<string, object?>? parameters) => Run(sql, parameters, null);
+
+    /// <summary>
+    /// Runs a batch that creates what a repository needs once per process; a failed run is tried again next time.
+    /// </summary>
+    public static void EnsureOnce(string sql)
+    {
+        lock (EnsuredBatches)
+        {
+            if (EnsuredBatches.Contains(sql)) return;
+            Run(sql, null, null);
+            EnsuredBatches.Add(sql);
+        }
+    }
 
     public static object? Scalar(string sql, IReadOnlyDictionary<string, object?>? parameters)
     {
