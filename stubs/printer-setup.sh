@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Printer stand-in: starts CUPS when it is not running and makes the cups-pdf queue "PDF" the default printer,
 # so the program's printing writes a PDF (cups-pdf puts it in ~/PDF, or /var/spool/cups-pdf/ANONYMOUS).
-running() { [ "$(lpstat -r 2>/dev/null)" = "scheduler is running" ]; }
+running() { [ "$(LC_ALL=C lpstat -r 2>/dev/null)" = "scheduler is running" ]; }
 if ! running; then
     cupsd >/dev/null 2>&1 || true
     for _ in $(seq 1 20); do running && break; sleep 0.5; done
