@@ -48,9 +48,10 @@ public static class CoverSheetPrinter
             {
                 // Auto-sized labels may be measured wider on this machine, so they keep their text on one line.
                 if (label.AutoSize) area.Width = Math.Max(area.Width, graphics.MeasureString(label.Text, label.Font).Width);
+                // As the Label shows it, the text wraps inside the label's width; the area grows to hold every line.
+                area.Height = Math.Max(area.Height, graphics.MeasureString(label.Text, label.Font, new SizeF(area.Width, size.Height)).Height);
                 using var brush = new SolidBrush(label.ForeColor);
-                using var format = new StringFormat { Trimming = StringTrimming.EllipsisWord };
-                graphics.DrawString(label.Text, label.Font, brush, area, format);
+                graphics.DrawString(label.Text, label.Font, brush, area);
             }
         }
 

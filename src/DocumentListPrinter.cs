@@ -42,7 +42,7 @@ public static class DocumentListPrinter
         using var titleFont = new Font(FontFamily.GenericSansSerif, HeaderFontSize, FontStyle.Bold);
         using var headerFont = new Font(FontFamily.GenericSansSerif, CellFontSize, FontStyle.Bold);
         using var cellFont = new Font(FontFamily.GenericSansSerif, CellFontSize);
-        using var format = new StringFormat { Trimming = StringTrimming.EllipsisCharacter, FormatFlags = StringFormatFlags.NoWrap };
+        using var format = new StringFormat { Trimming = StringTrimming.None };
 
         float y = bounds.Top;
         graphics.DrawString("Document List", titleFont, Brushes.Black, bounds.Left, y);
@@ -62,9 +62,12 @@ public static class DocumentListPrinter
             .Select(row => graphics.MeasureString(frmDocumentListCriteria.GetDisplayValue(row, column.Name), cellFont).Width)
             .Concat([Math.Min(33f, graphics.MeasureString(column.Header, headerFont).Width)]).Max()) + 4f).ToArray();
         float unit = bounds.Width / weights.Sum();
-        float rowHeight = cellFont.GetHeight(graphics) + 2;
 
-        void DrawRow(Func<DocumentListColumn, string> text, Font font)
+        // A value wraps inside its column and the row grows to its tallest cell.
+        float RowHeight(Func<DocumentListColumn, string> text, Font font) =>
+            columns.Select((column, i) => graphics.MeasureString(text(column), font, new SizeF(weights[i] * unit - 2, bounds.Height), format).Height).Max() + 2;
+
+        void DrawRow(Func<DocumentListColumn, string> text, Font font, float rowHeight)
         {
             float x = bounds.Left;
             for (int i = 0; i < columns.Count; i++)
@@ -76,14 +79,22 @@ public static class DocumentListPrinter
             y += rowHeight;
         }
 
-        DrawRow(column => column.Header, headerFont);
+        DrawRow(column => column.Header, headerFont, RowHeight(column => column.Header, headerFont));
         graphics.DrawLine(Pens.Black, bounds.Left, y, bounds.Right, y);
         y += 1;
         int rowIndex = firstRow;
-        while (rowIndex < documents.Rows.Count && (y + rowHeight <= bounds.Bottom || rowIndex == firstRow))
+        while (rowIndex < documents.Rows.Count)
         {
-            var row = documents.Rows[rowIndex++];
-            DrawRow(column => frmDocumentListCriteria.GetDisplayValue(row, column.Name), cellFont);
+            var row = documents.Rows[rowIndex];
+            string Value(DocumentListColumn column) => frmDocumentListCriteria.GetDisplayValue(row, column.Name);
+            float rowHeight = RowHeight(Value, cellFont);
+            if (y + rowHeight > bounds.Bottom && rowIndex > firstRow)
+            {
+                break;
+            }
+
+            DrawRow(Value, cellFont, rowHeight);
+            rowIndex++;
         }
 
         return rowIndex;

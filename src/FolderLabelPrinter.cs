@@ -68,7 +68,7 @@ public static class FolderLabelPrinter
 
         try
         {
-            document.Print();
+            PrintPreviewFocusHelper.PrintPreviewedPages(document);
         }
         catch (Exception ex)
         {

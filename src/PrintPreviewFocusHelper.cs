@@ -14,6 +14,13 @@ public static class PrintPreviewFocusHelper
         // Mono's preview toolbar leaves its Print button unwired, so there the button prints the previewed pages.
         if (preview is PrintPreviewDialog dialog)
         {
+            // Mono's print dialog leaves the document on a printing status controller, which its preview would
+            // reuse and so send the page to the printer; the preview makes its own once this one is reset.
+            if (dialog.Document is not null)
+            {
+                dialog.Document.PrintController = new System.Drawing.Printing.StandardPrintController();
+            }
+
             foreach (var toolBar in dialog.Controls.OfType<ToolBar>())
             {
                 toolBar.ButtonClick += (_, e) =>

@@ -169,17 +169,43 @@ public class DocumentRecordTests
         Assert.Equal(false, Saved("Archive me " + category)["IsArchived"]);
     }
 
-    [Fact]
-    public void The_cover_sheet_prints_on_one_page_with_the_record()
+    /// <summary>Prints the document at three times the preview's scale, one page, and reads it with the program's OCR.</summary>
+    private static string PrintedText(PrintDocument document)
     {
-        var document = CoverSheetPrinter.CreatePrintDocument(new CoverSheetData { FileNumber = "ADM-12", RecordID = "77", Pages = 2, DocumentDate = DateTime.Today, Subject = "Cover" });
-        var controller = new PreviewPrintController();
+        var controller = new EnlargedPageController();
         document.PrintController = controller;
         document.Print();
+        using var stream = new MemoryStream();
+        Assert.Single(controller.Pages).Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+        return new LocalTesseractOcrEngine().ReadImageAsync(stream.ToArray()).GetAwaiter().GetResult().Text;
+    }
 
-        var page = Assert.Single(controller.GetPreviewPageInfo());
-        using var image = new Bitmap(page.Image);
-        Assert.Contains(Enumerable.Range(0, image.Width / 4).SelectMany(x => Enumerable.Range(0, image.Height / 4).Select(y => image.GetPixel(x * 4, y * 4))), pixel => pixel.R < 128);
+    private sealed class EnlargedPageController : PrintController
+    {
+        public List<Bitmap> Pages { get; } = [];
+
+        public override Graphics OnStartPage(PrintDocument document, PrintPageEventArgs e)
+        {
+            var page = new Bitmap(e.PageBounds.Width * 3, e.PageBounds.Height * 3);
+            Pages.Add(page);
+            var graphics = Graphics.FromImage(page);
+            graphics.Clear(Color.White);
+            graphics.ScaleTransform(3, 3);
+            return graphics;
+        }
+    }
+
+    [Fact]
+    public void The_cover_sheet_prints_on_one_page_with_its_values_whole()
+    {
+        var text = PrintedText(CoverSheetPrinter.CreatePrintDocument(new CoverSheetData
+        {
+            FileNumber = "ADM-12", RecordID = "77", Pages = 2, DocumentDate = DateTime.Today, DoNotDispose = true,
+            Subject = "Settlement letter regarding the boundary dispute with Acme Partners"
+        }));
+
+        Assert.Contains("DISPOSE", text);
+        Assert.Contains("Acme Partners", text);
     }
 
     [Fact]
@@ -197,6 +223,18 @@ public class DocumentRecordTests
         document.Print();
 
         Assert.InRange(controller.GetPreviewPageInfo().Length, 2, 10);
+    }
+
+    [Fact]
+    public void The_document_list_prints_each_value_whole_in_its_column()
+    {
+        var table = new DocumentLogRepository().SearchDocuments(string.Empty, includeArchived: true).Clone();
+        table.Rows.Add(1, "CAT", "001", "Supplier Invoices", "LET", DateTime.Today, DateTime.Today, DateTime.Today, 1, "Acme Partners Limited", "Settlement letter regarding the boundary dispute");
+
+        var text = PrintedText(DocumentListPrinter.CreatePrintDocument(table, new Dictionary<string, string>()));
+
+        Assert.Contains("Partners", text);
+        Assert.Contains("boundary", text);
     }
 
     [Fact]

@@ -36,6 +36,61 @@ public class LabelAndStampTests
         Assert.True(HasInk(pages[1].Image));
     }
 
+    private static string[] Printouts() =>
+        new[] { Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF"), "/var/spool/cups-pdf/ANONYMOUS" }
+            .Where(Directory.Exists).SelectMany(folder => Directory.GetFiles(folder, "*.pdf")).ToArray();
+
+    /// <summary>
+    /// Runs the print job, pressing OK in the print dialog and handing a preview to inspectPreview, then reads
+    /// the one PDF that the cups-pdf printer writes for it with the program's text extraction.
+    /// </summary>
+    private static string PrintoutText(Action<IWin32Window> print, Action<PrintPreviewDialog>? inspectPreview = null)
+    {
+        using var owner = new Form();
+        owner.Show();
+        var before = Printouts();
+        FormDriver.Answering(() => print(owner), respond: dialog =>
+        {
+            if (dialog is PrintPreviewDialog preview) inspectPreview?.Invoke(preview);
+            else if (dialog.Text == "Print") ((Button)dialog.AcceptButton).PerformClick();
+        });
+        string text = string.Empty;
+        FormDriver.PumpUntil(() => Printouts().Except(before).FirstOrDefault() is { } pdf
+            && (text = new DocumentTextExtractor().ExtractAsync(pdf).GetAwaiter().GetResult().FullText).Length > 0);
+        Assert.Single(Printouts().Except(before));
+        return text;
+    }
+
+    private static List<FolderLabelData> SurveyLabel() =>
+        [new FolderLabelData { Category = "SRV", FileNumber = "SRV-731", FileName = "Boundary Surveys", TopFontSizePoints = 12, BottomFontSizePoints = 10 }];
+
+    [Fact]
+    public void The_label_preview_after_the_print_dialog_shows_the_page_and_prints_only_from_its_Print_button()
+    {
+        int previewPages = -1;
+        var text = PrintoutText(owner => FolderLabelPrinter.ShowPreview(owner, SurveyLabel()), preview =>
+        {
+            var control = preview.Controls.OfType<PrintPreviewControl>().Single();
+            var pages = typeof(PrintPreviewControl).GetField("page_infos", Private)!;
+            FormDriver.PumpUntil(() => pages.GetValue(control) is not null);
+            previewPages = ((Array)pages.GetValue(control)!).Length;
+            var toolBar = preview.Controls.OfType<ToolBar>().Single();
+            FormDriver.Call(toolBar, "OnButtonClick", new ToolBarButtonClickEventArgs(toolBar.Buttons.Cast<ToolBarButton>().Single(button => button.Tag is 0)));
+            preview.Close();
+        });
+
+        Assert.Equal(1, previewPages);
+        Assert.Contains("SRV-731", text);
+    }
+
+    [Fact]
+    public void Print_selected_folder_labels_print_their_whole_names()
+    {
+        var text = PrintoutText(owner => FolderLabelPrinter.PrintSelected(owner, SurveyLabel()));
+
+        Assert.Contains("Boundary Surveys", text);
+    }
+
     [Fact]
     public void Label_layout_numbers_read_back_under_a_comma_decimal_culture()
     {
