@@ -210,6 +210,9 @@ namespace TalneFen
                 SelectComboItemByColumn(cmbCat, "CategoryCode", record.CategoryCode);
                 SelectComboItemByColumn(cmbFolderNr, "FolderNumber", record.FolderNumber);
                 SelectComboItemByColumn(cmbDocumentType, "DocumentTypeCode", record.DocumentTypeCode);
+                // The rebound lookups lose the rest of an edited record, so the saved record is loaded back.
+                if (CurrentMode == RegisterMode.EditRecord)
+                    LoadRecordIntoForm();
 
                 LoadFolderDocuments();
 
@@ -279,9 +282,10 @@ namespace TalneFen
         {
             DeleteTemporaryAnalysisFile();
             pendingAnalysisAuditSuggestions.Clear();
-            cmbCat.SelectedIndex = -1;
-            cmbFolderNr.SelectedIndex = -1;
-            cmbDocumentType.SelectedIndex = -1;
+            // Mono moves a bound combo's first -1 onto its first item, so each is cleared twice.
+            cmbCat.SelectedIndex = cmbCat.SelectedIndex = -1;
+            cmbFolderNr.SelectedIndex = cmbFolderNr.SelectedIndex = -1;
+            cmbDocumentType.SelectedIndex = cmbDocumentType.SelectedIndex = -1;
             if (cmbCollection.Items.Count > 0) cmbCollection.SelectedIndex = 0;
             SelectComboItemByColumn(cmbMediaType, "MediaTypeCode", "PAPER");
             rbUploadFile.Checked = true;

@@ -40,6 +40,26 @@ public class DocumentRecordTests
     }
 
     [Fact]
+    public void After_a_save_the_cleared_form_holds_no_category_or_type_and_the_next_record_asks_for_a_category()
+    {
+        string category = DatabaseFixture.UniqueCode("CL");
+        DatabaseTests.AddCategoryWithFolder(category, "001");
+        DatabaseTests.AddCategoryWithFolder(category + "Z", "001");
+        new DocumentLogRepository().SaveDocumentType("MEM", "Memo");
+        using var form = NewRegister(category + "Z", "001", "First of two " + category);
+        FormDriver.Call(form, "SelectComboItemByColumn", FormDriver.Field<ComboBox>(form, "cmbDocumentType"), "DocumentTypeCode", "MEM");
+        Save(form);
+
+        FormDriver.Field<TextBox>(form, "txtSubject").Text = "Second of two " + category;
+        FormDriver.Field<ComboBox>(form, "cmbRetention").SelectedIndex = 5;
+        FormDriver.Field<NumericUpDown>(form, "nudPages").Value = 1;
+        var messages = Save(form);
+
+        Assert.Equal(["Could not save the document. Select a category."], messages);
+        Assert.All(new[] { "cmbCat", "cmbFolderNr", "cmbDocumentType" }, name => Assert.Equal(-1, FormDriver.Field<ComboBox>(form, name).SelectedIndex));
+    }
+
+    [Fact]
     public void Saving_without_a_subject_is_refused()
     {
         string category = DatabaseFixture.UniqueCode("NS");
@@ -86,12 +106,51 @@ public class DocumentRecordTests
         date.Checked = true;
         date.Value = new DateTime(2024, 5, 2);
         Save(form);
+        date.Checked = true;
         date.Value = new DateTime(2024, 5, 3);
         Save(form);
 
         var row = Saved("Edit twice " + category);
         Assert.Equal(new DateTime(2024, 5, 3), row["DocumentDate"]);
         Assert.Equal(record.RecordID, row["RecordID"]);
+    }
+
+    [Fact]
+    public void An_edited_electronic_record_of_a_second_collection_stays_as_saved_and_saves_again()
+    {
+        string code = DatabaseFixture.UniqueCode("ZC");
+        // The managed copies outlive the test database, so the subjects name this run.
+        string run = Guid.NewGuid().ToString("N").Substring(0, 8);
+        var classifications = new ClassificationRepository();
+        classifications.SaveCollection(null, code, "Zoning " + code, true, string.Empty);
+        int collection = classifications.GetCollections(true).Rows.Cast<DataRow>().Where(row => (string)row["CollectionCode"] == code).Select(row => Convert.ToInt32(row["CollectionID"])).Single();
+        var masterData = new MasterDataRepository();
+        masterData.SaveCategory(null, collection, code, "Zoning", true, string.Empty);
+        int categoryID = masterData.GetCategories().Rows.Cast<DataRow>().Where(row => (string)row["CategoryCode"] == code).Select(row => (int)row["CategoryID"]).Single();
+        masterData.SaveFolder(null, categoryID, "001", "Permits", new DateTime(2024, 1, 2), true, string.Empty);
+        string source = ReadDocumentTests.TempFile(".txt");
+        File.WriteAllText(source, "zoning permit");
+        using (var register = NewRegister(code, "001", "Zoning permit " + code))
+        {
+            FormDriver.Call(register, "SelectCollectionAndCategory", code);
+            FormDriver.Call(register, "SelectComboItemByColumn", FormDriver.Field<ComboBox>(register, "cmbFolderNr"), "FolderNumber", "001");
+            FormDriver.Call(register, "SelectComboItemByColumn", FormDriver.Field<ComboBox>(register, "cmbMediaType"), "MediaTypeCode", "ELECTRONIC");
+            FormDriver.Field<TextBox>(register, "txtElectronicFile").Text = source;
+            Save(register, DialogResult.OK);
+        }
+
+        using var form = new frmRegister(RegisterMode.EditRecord, new DocumentLogRepository().CreateRecordFromRow(Saved("Zoning permit " + code)));
+        form.Show();
+        var subject = FormDriver.Field<TextBox>(form, "txtSubject");
+        subject.Text = "Zoning permit renewed " + run;
+        var first = Save(form, DialogResult.OK);
+        subject.Text = "Zoning permit renewed twice " + run;
+        var second = Save(form, DialogResult.OK);
+
+        Assert.DoesNotContain(first.Concat(second), message => message.StartsWith("Could not save"));
+        var row = Saved("Zoning permit renewed twice " + run);
+        Assert.Equal(code, row["CategoryCode"]);
+        Assert.Equal("zoning permit", File.ReadAllText((string)row["StoredFilePath"]));
     }
 
     [Fact]
