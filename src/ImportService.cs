@@ -54,13 +54,14 @@ public static class ImportService
         var masterData = new MasterDataRepository();
         var categories = masterData.GetCategories().Rows.Cast<DataRow>().Select(row => (string)row["CategoryCode"]).ToHashSet(StringComparer.OrdinalIgnoreCase);
         var folders = masterData.GetFolders().Rows.Cast<DataRow>().Select(row => row["CategoryCode"] + "-" + row["FolderNumber"]).ToHashSet(StringComparer.OrdinalIgnoreCase);
+        var collections = new ClassificationRepository().GetCollections(activeOnly: false).Rows.Cast<DataRow>().Select(row => (string)row["CollectionCode"]).ToHashSet(StringComparer.OrdinalIgnoreCase);
         int ready = 0, errors = 0;
         for (int index = 0; index < rows.Count; index++)
         {
             var values = ToRecord(header, rows[index]);
             string error = missingColumns.Count > 0
                 ? "Missing column(s): " + string.Join(", ", missingColumns)
-                : ValidateRow(definition, values, categories, folders);
+                : ValidateRow(definition, values, categories, folders, collections);
             if (error.Length == 0) ready++; else errors++;
             preview.Rows.Add(new object[] { index + 1, error.Length == 0 ? "Ready" : "Error", error }
                 .Concat(definition.TemplateColumns.Select(column => (object)Value(values, column))).ToArray());
@@ -92,7 +93,7 @@ public static class ImportService
         return new ImportResult(rows.Count, stagedFilePath);
     }
 
-    private static string ValidateRow(ImportDefinition definition, IReadOnlyDictionary<string, string> values, ISet<string> categories, ISet<string> folders)
+    private static string ValidateRow(ImportDefinition definition, IReadOnlyDictionary<string, string> values, ISet<string> categories, ISet<string> folders, ISet<string> collections)
     {
         var missing = definition.RequiredColumns.Where(column => Value(values, column).Length == 0).ToList();
         if (missing.Count > 0) return "Required value missing: " + string.Join(", ", missing);
@@ -112,6 +113,7 @@ public static class ImportService
         string category = Value(values, "CategoryCode");
         return definition.Key switch
         {
+            "Categories" when Value(values, "CollectionCode") is { Length: > 0 } collection && !collections.Contains(collection) => $"Collection '{collection}' does not exist.",
             "Folders" when !categories.Contains(category) => $"Category '{category}' does not exist.",
             "Documents" when !folders.Contains(category + "-" + Value(values, "FolderNumber")) => $"Folder '{category}-{Value(values, "FolderNumber")}' does not exist.",
             "DocumentTypes" when Value(values, "DocumentTypeCode").Count(char.IsLetter) is < 1 or > 3 => "DocumentTypeCode needs one to three letters.",

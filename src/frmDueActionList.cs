@@ -20,6 +20,13 @@ namespace TalneFen
             // AutoGenerateColumns. FormatColumns and ColorRows then run after DataSource so the
             // bound columns and rows exist.
             BuildForm(canCirculateFiles);
+            // Mono generates the columns again when the form is first shown, so the formatting
+            // follows every binding.
+            dgvDueActions.DataBindingComplete += (_, _) =>
+            {
+                FormatColumns();
+                ColorRows();
+            };
             dgvDueActions.DataSource = dueActions;
             FormatColumns();
             ColorRows();

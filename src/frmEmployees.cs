@@ -75,8 +75,9 @@ namespace TalneFen
             LoadEmployees();
             // This runs after LoadEmployees because binding can make the first row current and
             // fill the fields through SelectionChanged. Clearing afterwards opens the form on a
-            // blank new record.
+            // blank new record; Mono makes the first row current again when the form is shown.
             ClearEmployeeFields();
+            Shown += (_, _) => ClearEmployeeFields();
         }
 
         private void EnsureDesignedOrFallbackControls()
@@ -101,6 +102,9 @@ namespace TalneFen
             // DataSource rebinding raises SelectionChanged too, so every grid reload can refill
             // the fields from whichever row becomes current.
             DgvEmployees.SelectionChanged += (_, _) => LoadSelectedEmployee();
+            // Mono generates the columns again when the form is first shown, so the formatting
+            // follows every binding.
+            DgvEmployees.DataBindingComplete += (_, _) => FormatEmployeeGrid();
             DgvEmployees.AllowUserToAddRows = false;
             DgvEmployees.AllowUserToDeleteRows = false;
             DgvEmployees.AllowUserToOrderColumns = true;
@@ -461,6 +465,10 @@ namespace TalneFen
 
         private void ClearEmployeeFields()
         {
+            // With no current cell, CurrentRow is null, so the SelectionChanged that clearing the
+            // selection raises leaves the fields alone; they are reset after it.
+            DgvEmployees.CurrentCell = null;
+            DgvEmployees.ClearSelection();
             // Resetting the id first makes a following Save treat the fields as a new employee.
             // Active defaults to checked.
             selectedEmployeeID = null;
@@ -473,10 +481,6 @@ namespace TalneFen
             TxtEmail.Clear();
             RicEmployeeNotes.Clear();
             ChkEmployeeActive.Checked = true;
-            DgvEmployees.ClearSelection();
-            // With no current cell, CurrentRow is null, so the SelectionChanged handler leaves the
-            // cleared fields alone.
-            DgvEmployees.CurrentCell = null;
             TxtEmployeeCode.Focus();
         }
 

@@ -114,6 +114,14 @@ namespace TalneFen
             dataGridView1.CellDoubleClick += DgvSearchResults_CellDoubleClick;
             dgvCurrentlyOut.CellClick += DgvCurrentlyOut_CellClick;
             dgvCurrentlyOut.CellDoubleClick += DgvCurrentlyOut_CellDoubleClick;
+            // Mono generates the columns again when the form is first shown, so the formatting
+            // follows every binding.
+            dgvCurrentlyOut.DataBindingComplete += (_, _) =>
+            {
+                FormatCirculationGrid(dgvCurrentlyOut);
+                ColorCurrentlyOutRows();
+            };
+            dgvHistory.DataBindingComplete += (_, _) => FormatCirculationGrid(dgvHistory);
 
             ConfigureDatePicker(dtpCheckedOutDate, false);
             ConfigureDatePicker(dtpDueBackDate, true);

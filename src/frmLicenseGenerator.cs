@@ -169,6 +169,9 @@ namespace TalneFen
             // Copying rows from the grid always includes the column headers.
             dgvIssuedLicenses.ClipboardCopyMode = DataGridViewClipboardCopyMode.EnableAlwaysIncludeHeaderText;
             dgvIssuedLicenses.CellDoubleClick += (_, _) => LoadSelectedLicense();
+            // Mono generates the columns again when the form is first shown, so the formatting
+            // follows every binding.
+            dgvIssuedLicenses.DataBindingComplete += (_, _) => FormatGrid();
             dgvIssuedLicenses.KeyDown += (_, e) =>
             {
                 if (e.KeyCode == Keys.Enter)

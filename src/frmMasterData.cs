@@ -106,6 +106,10 @@ public class frmMasterData : Form
 
         dgvCategories.SelectionChanged += (_, _) => LoadSelectedCategory();
         dgvFolders.SelectionChanged += (_, _) => LoadSelectedFolder();
+        // Mono generates the columns again when the form is first shown, so the formatting
+        // follows every binding.
+        dgvCategories.DataBindingComplete += (_, _) => ConfigureGrids();
+        dgvFolders.DataBindingComplete += (_, _) => ConfigureGrids();
         cmbFolderCategory.SelectedIndexChanged += (_, _) => UpdateFolderCategoryName();
         // Recomputes the split layout whenever the form is resized, including the change to
         // maximized.

@@ -31,12 +31,16 @@ public class CirculationTests
     {
         using var form = new frmEmployees();
         form.Show();
-        foreach (var name in new[] { "Ada", "Bert" })
+        Control Find(string name) => form.Controls.Find(name, true)[0];
+        Application.DoEvents();
+        Assert.Equal("First Name", ((DataGridView)Find("dgvEmployees")).Columns["FirstName"].HeaderText);
+        // Ada is saved after New, Bert straight after Ada's save: each save adds its own employee.
+        foreach (var (name, button) in new[] { ("Ada", "btnNewEmployee"), ("Bert", (string?)null) })
         {
-            form.Controls.Find("txtFirstName", true)[0].Text = name;
-            form.Controls.Find("txtLastName", true)[0].Text = "Keeper";
-            FormDriver.Answering(() => FormDriver.Call(form, "BtnSaveEmployee_Click", null, EventArgs.Empty));
-            FormDriver.Call(form, "ClearEmployeeFields");
+            if (button is not null) ((Button)Find(button)).PerformClick();
+            Find("txtFirstName").Text = name;
+            Find("txtLastName").Text = "Keeper";
+            FormDriver.Answering(() => ((Button)Find("btnSaveEmployee")).PerformClick());
         }
 
         var repository = new EmployeeRepository();

@@ -297,7 +297,7 @@ public class DocumentRecordTests
     }
 
     [Fact]
-    public void The_due_list_holds_actions_due_within_thirty_days()
+    public void The_due_list_holds_actions_due_within_thirty_days_and_opens_formatted()
     {
         string category = DatabaseFixture.UniqueCode("DU");
         DatabaseTests.AddCategoryWithFolder(category, "001");
@@ -312,5 +312,13 @@ public class DocumentRecordTests
         var due = repository.GetUpcomingActionDocuments().Rows.Cast<DataRow>().Where(row => (string)row["CategoryCode"] == category).ToList();
 
         Assert.Equal(soon.RecordID, Assert.Single(due)["RecordID"]);
+
+        using var list = new frmDueActionList(repository.GetUpcomingActionDocuments(), canCirculateFiles: true);
+        list.Show();
+        Application.DoEvents();
+        var grid = FormDriver.Field<DataGridView>(list, "dgvDueActions");
+        Assert.Equal("Due Date", grid.Columns["ActionRequiredDate"].HeaderText);
+        Assert.False(grid.Columns["IsArchived"].Visible);
+        Assert.Equal(Color.LightPink, grid.Rows.Cast<DataGridViewRow>().Single(row => row.Cells["CategoryCode"].Value.Equals(category)).DefaultCellStyle.BackColor);
     }
 }

@@ -101,4 +101,21 @@ public class MasterDataAndImportTests
         Assert.Equal(["Folder 'NOPE-001' does not exist.", "Required value missing: DocumentDate", "DocumentDate '2024-13-40' is not valid."], messages);
         Assert.Throws<InvalidOperationException>(() => ImportService.ImportValidatedFile(documents, path));
     }
+
+    [Fact]
+    public void A_category_of_an_unknown_collection_is_shown_and_nothing_of_its_file_is_imported()
+    {
+        string category = DatabaseFixture.UniqueCode("PR");
+        var categories = ImportService.GetDefinitions().Single(definition => definition.Key == "Categories");
+        string path = ReadDocumentTests.TempFile(".csv");
+        ImportService.WriteTemplate(categories, path);
+        File.AppendAllLines(path, [$"{category}A,Known,GENERAL,1,", $"{category}B,Unknown,NOSUCH,1,"]);
+
+        var validation = ImportService.ValidateFile(categories, path);
+
+        Assert.Equal((1, 1), (validation.ReadyCount, validation.ErrorCount));
+        Assert.Equal("Collection 'NOSUCH' does not exist.", validation.Preview.Rows[1]["Message"]);
+        Assert.Throws<InvalidOperationException>(() => ImportService.ImportValidatedFile(categories, path));
+        Assert.DoesNotContain(new MasterDataRepository().GetCategories().Rows.Cast<DataRow>(), row => ((string)row["CategoryCode"]).StartsWith(category));
+    }
 }

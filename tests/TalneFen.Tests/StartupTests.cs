@@ -159,6 +159,26 @@ public class StartupTests
     }
 
     [Fact]
+    public void About_opens_from_the_menu_and_its_Close_button_closes_it()
+    {
+        CurrentUserSession.SignIn(new UserAccount { UserID = 97, UserName = "viewer", IsActive = true, Roles = [UserRepository.RoleViewer] });
+        try
+        {
+            using var menu = new frmMainMenu();
+            FormDriver.Answering(() => { menu.Show(); FormDriver.PumpUntil(() => menu.Visible); }, respond: dialog => dialog.DialogResult = DialogResult.Cancel);
+            menu.Controls.Find("btnAbout", true).OfType<Button>().Single().PerformClick();
+            Application.OpenForms.OfType<frmAbout>().Single().Controls.Find("btnClose", true).OfType<Button>().Single().PerformClick();
+            FormDriver.PumpUntil(() => !Application.OpenForms.OfType<frmAbout>().Any());
+
+            Assert.Empty(Application.OpenForms.OfType<frmAbout>());
+        }
+        finally
+        {
+            CurrentUserSession.SignOut();
+        }
+    }
+
+    [Fact]
     public void Help_opens_the_manual_at_the_screens_topic()
     {
         using var help = new frmHelp("Users, Passwords, and Roles");
