@@ -84,9 +84,11 @@ public sealed class TSqlSession : IDisposable
 
     private static SqliteConnection Open(string file)
     {
-        var opened = new SqliteConnection($"Data Source={file};Version=3;");
+        // Mono.Data.Sqlite sets the journal mode named here on every open (Delete when none is named), and
+        // leaving WAL waits for every other connection to close.
+        var opened = new SqliteConnection($"Data Source={file};Version=3;Journal Mode=WAL;");
         opened.Open();
-        foreach (string pragma in new[] { "PRAGMA busy_timeout = 30000;", "PRAGMA journal_mode = WAL;", "PRAGMA foreign_keys = ON;" })
+        foreach (string pragma in new[] { "PRAGMA busy_timeout = 30000;", "PRAGMA foreign_keys = ON;" })
         {
             using var command = new SqliteCommand(pragma, opened);
             command.ExecuteNonQuery();
