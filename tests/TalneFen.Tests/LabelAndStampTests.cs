@@ -36,9 +36,11 @@ public class LabelAndStampTests
         Assert.True(HasInk(pages[1].Image));
     }
 
+    /// <summary>The PDFs cups-pdf has written: in PDF under the user's home (as HOME or /etc/passwd names it), or its anonymous folder.</summary>
     private static string[] Printouts() =>
-        new[] { Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF"), "/var/spool/cups-pdf/ANONYMOUS" }
-            .Where(Directory.Exists).SelectMany(folder => Directory.GetFiles(folder, "*.pdf")).ToArray();
+        File.ReadLines("/etc/passwd").Select(line => line.Split(':')).Where(fields => fields[0] == Environment.UserName).Select(fields => fields[5])
+            .Append(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile)).Select(home => Path.Combine(home, "PDF")).Append("/var/spool/cups-pdf/ANONYMOUS")
+            .Distinct().Where(Directory.Exists).SelectMany(folder => Directory.GetFiles(folder, "*.pdf")).ToArray();
 
     /// <summary>
     /// Runs the print job, pressing OK in the print dialog and handing a preview to inspectPreview, then reads
