@@ -267,12 +267,13 @@ public static class FolderLabelPrinter
 
         // Steps down by half a point from the control's size to a 4-point floor, so a 12-point
         // font tries up to 17 sizes. A new font is returned because each candidate is disposed,
-        // and the caller owns the result.
+        // and the caller owns the result. The height is left open, so wrapped text is measured at
+        // its real height rather than cut to the box's.
         float originalSize = Math.Max(4f, font.Size);
         for (float size = originalSize; size >= 4f; size -= 0.5f)
         {
             using var candidate = new Font(font.FontFamily, size, font.Style, GraphicsUnit.Point);
-            var measured = graphics.MeasureString(text, candidate, new SizeF(width, height), format);
+            var measured = graphics.MeasureString(text, candidate, new SizeF(width, 0), format);
             if (measured.Width <= width && measured.Height <= height)
             {
                 return new Font(font.FontFamily, size, font.Style, GraphicsUnit.Point);

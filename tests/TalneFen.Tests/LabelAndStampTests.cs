@@ -88,9 +88,16 @@ public class LabelAndStampTests
     [Fact]
     public void Print_selected_folder_labels_print_their_whole_names()
     {
-        var text = PrintoutText(owner => FolderLabelPrinter.PrintSelected(owner, SurveyLabel()));
+        var labels = new[] { ("SRV-731", "Boundary Survey Maps"), ("SRV-732", "Road Maintenance Logs"), ("SRV-734", "Deeds") }
+            .Select(folder => new FolderLabelData { Category = "SRV", FileNumber = folder.Item1, FileName = folder.Item2, TopFontSizePoints = 12, BottomFontSizePoints = 10 }).ToList();
 
-        Assert.Contains("Boundary Surveys", text);
+        var text = PrintoutText(owner => FolderLabelPrinter.PrintSelected(owner, labels));
+
+        // Read across the row of labels, a long name shrinks onto two lines: "Boundary Survey Road Maintenance", then "Maps Logs".
+        Assert.Contains("Boundary Survey", text);
+        Assert.Contains("Road Maintenance", text);
+        Assert.Contains("Maps", text);
+        Assert.Contains("Logs", text);
     }
 
     [Fact]
