@@ -158,6 +158,8 @@ IF COL_LENGTH('dbo.ApplicationSessions', 'UserID') IS NULL
         process.StartInfo.ArgumentList.Add("-d");
         process.StartInfo.ArgumentList.Add(AppDatabaseConfig.DatabaseName);
         process.StartInfo.ArgumentList.Add("-E");
+        // -b makes a failed statement end sqlcmd with a nonzero exit code.
+        process.StartInfo.ArgumentList.Add("-b");
         if (includeFormatting)
         {
             process.StartInfo.ArgumentList.Add("-W");

@@ -339,6 +339,8 @@ public sealed class CustomerSettingsRepository
         process.StartInfo.ArgumentList.Add(AppDatabaseConfig.DatabaseName);
         process.StartInfo.ArgumentList.Add("-E");
         process.StartInfo.ArgumentList.Add("-W");
+        // -x turns off sqlcmd variable substitution, so "$(" in a value is sent as written.
+        process.StartInfo.ArgumentList.Add("-x");
         process.StartInfo.ArgumentList.Add("-s");
         process.StartInfo.ArgumentList.Add(FieldSeparator.ToString());
         process.StartInfo.ArgumentList.Add("-h");
@@ -356,9 +358,10 @@ public sealed class CustomerSettingsRepository
 
     /// <summary>
     /// Doubles single quotes and adds the N prefix so the literal keeps Unicode text, e.g. O'Brien
-    /// becomes N'O''Brien'.
+    /// becomes N'O''Brien'. Line breaks are joined in as CHAR values, so no line of a value can be
+    /// read by sqlcmd as a GO or a command.
     /// </summary>
-    private static string SqlText(string value) => "N'" + value.Replace("'", "''") + "'";
+    private static string SqlText(string value) => "N'" + value.Replace("'", "''").Replace("\r", "' + CHAR(13) + N'").Replace("\n", "' + CHAR(10) + N'") + "'";
 
     /// <summary>
     /// Blank or whitespace-only values are stored as NULL, and GetSettings reads them back as empty

@@ -74,10 +74,10 @@ internal sealed class UserRepository
         var salt = rows[0][4].Trim();
         if (!VerifyPassword(password, salt, storedHash))
         {
-            // If the current login database lost its security rows but still
-            // has the older company login setting, re-enable that login and
+            // If the account lost its stored password but the older company
+            // login setting still holds one, re-enable that login and
             // administrator role with the password the user just typed.
-            if (!LegacyCredentialsMatch(normalizedUserName, password))
+            if (!string.IsNullOrWhiteSpace(storedHash) || !LegacyCredentialsMatch(normalizedUserName, password))
             {
                 return null;
             }
@@ -163,7 +163,6 @@ internal sealed class UserRepository
                 CAST(u.MustChangePassword AS int),
                 ISNULL(CONVERT(varchar(10), u.LastLoginDate, 23), '')
             FROM dbo.tblUsers u
-            WHERE u.IsActive = 1
             ORDER BY u.UserName;
             """);
 

@@ -457,10 +457,17 @@ namespace TalneFen
                 return;
             }
 
-            // The row is kept and only flagged inactive.
-            repository.SetEmployeeActive(selectedEmployeeID.Value, false);
-            LoadEmployees();
-            ClearEmployeeFields();
+            try
+            {
+                // The row is kept and only flagged inactive.
+                repository.SetEmployeeActive(selectedEmployeeID.Value, false);
+                LoadEmployees();
+                ClearEmployeeFields();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Could not deactivate employee. " + ex.Message, "Employees", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
 
         private void ClearEmployeeFields()

@@ -138,7 +138,9 @@ namespace TalneFen
 
             foreach (string heading in headings)
             {
-                int start = rtbManual.Find(heading, RichTextBoxFinds.MatchCase);
+                // The heading is the line that holds only its title, not the same words earlier in the text.
+                Match line = Regex.Match(rtbManual.Text, "^" + Regex.Escape(heading) + "$", RegexOptions.Multiline);
+                int start = line.Success ? line.Index : -1;
                 if (start >= 0)
                 {
                     rtbManual.Select(start, heading.Length);

@@ -20,6 +20,8 @@ namespace TalneFen
         public frmImportUtility()
         {
             InitializeComponent();
+            // A path typed over the validated one needs its own validation before Import.
+            txtFilePath.TextChanged += delegate { currentValidation = null; };
             HelpButtonHelper.AddHelpButton(this);
             LoadDefinitions();
         }
@@ -89,9 +91,16 @@ namespace TalneFen
 
             if (dialog.ShowDialog(this) == DialogResult.OK)
             {
-                ImportService.WriteTemplate(SelectedDefinition, dialog.FileName);
-                SetStatus("Template created: " + System.IO.Path.GetFileName(dialog.FileName));
-                MessageBox.Show("Import template created.", "Template", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                try
+                {
+                    ImportService.WriteTemplate(SelectedDefinition, dialog.FileName);
+                    SetStatus("Template created: " + System.IO.Path.GetFileName(dialog.FileName));
+                    MessageBox.Show("Import template created.", "Template", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("Could not create the template. " + ex.Message, "Template", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
             }
         }
 

@@ -163,7 +163,7 @@ public sealed class frmLogin : Form
     private bool IsTemporaryRecoveryLogin()
     {
         return txtUserName.Text.Trim().Equals("recoveryadmin", StringComparison.OrdinalIgnoreCase)
-            && txtPassword.Text == "<RECOVERY_PASSWORD>";
+            && txtPassword.Text == CustomerSettingsRepository.GetSettingValue("RecoveryPassword", "<RECOVERY_PASSWORD>");
     }
 
     private static string GetFriendlyError(Exception ex)

@@ -506,9 +506,16 @@ public class frmMasterData : Form
             return;
         }
 
-        repository.SetCategoryActive(currentCategoryID.Value, isActive);
-        LoadMasterData();
-        SetStatus("Category updated.");
+        try
+        {
+            repository.SetCategoryActive(currentCategoryID.Value, isActive);
+            LoadMasterData();
+            SetStatus("Category updated.");
+        }
+        catch (Exception ex)
+        {
+            MessageBox.Show("Could not update category. " + ex.Message, "Category", MessageBoxButtons.OK, MessageBoxIcon.Error);
+        }
     }
 
     private void SetSelectedFolderActive(bool isActive)
@@ -519,9 +526,16 @@ public class frmMasterData : Form
             return;
         }
 
-        repository.SetFolderActive(currentFolderID.Value, isActive);
-        LoadMasterData();
-        SetStatus("Folder updated.");
+        try
+        {
+            repository.SetFolderActive(currentFolderID.Value, isActive);
+            LoadMasterData();
+            SetStatus("Folder updated.");
+        }
+        catch (Exception ex)
+        {
+            MessageBox.Show("Could not update folder. " + ex.Message, "Folder", MessageBoxButtons.OK, MessageBoxIcon.Error);
+        }
     }
 
     private void DeleteSelectedCategory()

@@ -53,6 +53,63 @@ public class MasterDataAndImportTests
     }
 
     [Fact]
+    public void Deactivating_while_the_database_is_out_of_reach_is_reported_on_the_screen()
+    {
+        var folder = DatabaseTests.AddCategoryWithFolder(DatabaseFixture.UniqueCode("OR"), "001");
+        using var masterData = new frmMasterData(true);
+        using var employees = new frmEmployees();
+        masterData.Show();
+        employees.Show();
+        void Set(object form, string name, int value) => form.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.SetValue(form, (int?)value);
+        Set(masterData, "currentCategoryID", (int)folder["CategoryID"]);
+        Set(masterData, "currentFolderID", (int)folder["FolderID"]);
+        Set(employees, "selectedEmployeeID", 1);
+        string data = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_DATA")!;
+        Environment.SetEnvironmentVariable("SQLSERVER_STANDIN_DATA", Path.Combine(data, "unreachable"));
+        try
+        {
+            var messages = FormDriver.Answering(() =>
+            {
+                FormDriver.Call(masterData, "SetSelectedCategoryActive", false);
+                FormDriver.Call(masterData, "SetSelectedFolderActive", false);
+                FormDriver.Call(employees, "BtnDeactivateEmployee_Click", null, EventArgs.Empty);
+            });
+
+            Assert.Equal(["Could not update category.", "Could not update folder.", "Could not deactivate employee."], messages.Select(message => message.Substring(0, message.IndexOf('.') + 1)));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("SQLSERVER_STANDIN_DATA", data);
+        }
+    }
+
+    [Fact]
+    public void A_path_typed_over_the_validated_one_is_validated_before_import()
+    {
+        var categories = ImportService.GetDefinitions().Single(definition => definition.Key == "Categories");
+        string Csv(params string[] rows)
+        {
+            string path = ReadDocumentTests.TempFile(".csv");
+            ImportService.WriteTemplate(categories, path);
+            File.AppendAllLines(path, rows);
+            return path;
+        }
+
+        string code = DatabaseFixture.UniqueCode("TP");
+        using var form = new frmImportUtility();
+        form.Show();
+        FormDriver.Field<ComboBox>(form, "cmbImportObject").SelectedValue = "Categories";
+        var path = FormDriver.Field<TextBox>(form, "txtFilePath");
+        path.Text = Csv($"{code}A,One,GENERAL,1,");
+        FormDriver.Call(form, "ValidateSelectedFile");
+        path.Text = Csv($"{code}B,Two,GENERAL,1,", $"{code}C,Three,GENERAL,1,");
+
+        var messages = FormDriver.Answering(() => FormDriver.Field<Button>(form, "btnImport").PerformClick(), DialogResult.No);
+
+        Assert.Equal(["Import 2 row(s) for " + categories.Title + "?"], messages);
+    }
+
+    [Fact]
     public void Each_kind_imports_from_its_template_through_the_screens_save_code()
     {
         string category = DatabaseFixture.UniqueCode("IM");

@@ -71,6 +71,15 @@ public class StartupTests
             button.PerformClick();
             Assert.Empty(Application.OpenForms.OfType<frmMainMenu>());
 
+            // The recovery password is read from the settings, so it can be changed there.
+            new CustomerSettingsRepository().SaveSettings(new() { ["RecoveryPassword"] = "Rotated789" });
+            login.Controls.Find("txtUserName", true)[0].Text = "recoveryadmin";
+            password.Text = "<RECOVERY_PASSWORD>";
+            Assert.False((bool)FormDriver.Call(login, "IsTemporaryRecoveryLogin")!);
+            password.Text = "Rotated789";
+            Assert.True((bool)FormDriver.Call(login, "IsTemporaryRecoveryLogin")!);
+            login.Controls.Find("txtUserName", true)[0].Text = "temp.user";
+
             password.Text = "Temp12345";
             var messages = FormDriver.Answering(() =>
             {
@@ -97,6 +106,7 @@ public class StartupTests
         {
             CloseAll(form => form is frmMainMenu);
             CurrentUserSession.SignOut();
+            new CustomerSettingsRepository().SaveSettings(new() { ["RecoveryPassword"] = string.Empty });
         }
     }
 

@@ -18,6 +18,19 @@ public class UserTests
         users.ChangePassword(id, "Changed456");
         Assert.Null(users.ValidateLogin("first.admin", "Secret123"));
         Assert.NotNull(users.ValidateLogin("first.admin", "Changed456"));
+
+        // The old company login setting does not stand in for a stored password.
+        var settings = new CustomerSettingsRepository();
+        settings.SaveSettings(new() { ["LoginUserName"] = "first.admin", ["LoginPassword"] = "Legacy123" });
+        try
+        {
+            Assert.Null(users.ValidateLogin("first.admin", "Legacy123"));
+            Assert.NotNull(users.ValidateLogin("first.admin", "Changed456"));
+        }
+        finally
+        {
+            settings.SaveSettings(new() { ["LoginUserName"] = string.Empty, ["LoginPassword"] = string.Empty });
+        }
     }
 
     [Fact]
@@ -60,7 +73,7 @@ public class UserTests
         Assert.Throws<InvalidOperationException>(() => users.SaveUser(null, "Viewer.One", "Copy", "Viewer123", true, [UserRepository.RoleViewer]));
         users.SetUserActive(id, false);
         Assert.Null(users.ValidateLogin("viewer.one", "Viewer123"));
-        Assert.DoesNotContain(users.GetUsers().Rows.Cast<System.Data.DataRow>(), row => (int)row["UserID"] == id);
+        Assert.Contains(users.GetUsers().Rows.Cast<System.Data.DataRow>(), row => (int)row["UserID"] == id && !(bool)row["IsActive"]);
     }
 
     [Fact]
