@@ -35,14 +35,18 @@ internal static class DatePickerTypingHelper
                 picker.CustomFormat = "MM/dd/yyyy";
             }
         };
+        var lastValue = picker.Value;
         picker.ValueChanged += (_, _) =>
         {
-            // A change while focused comes from the user and marks the date as set; changes made
-            // from code leave the checked state alone.
-            if (picker.Focused)
+            // A new date while focused comes from the user and marks the date as set; unticking
+            // the checkbox keeps the date and stays unticked, and changes made from code leave the
+            // checked state alone.
+            if (picker.Focused && picker.Value != lastValue)
             {
                 picker.Checked = true;
             }
+
+            lastValue = picker.Value;
 
             ApplyBlankFormat(picker, blankWhenUnchecked);
         };

@@ -90,15 +90,15 @@ internal sealed class DocumentAnalysisAuditRepository
 
     private static SqlConnection CreateConnection()
     {
-        // Encryption is required, and the pool keeps at least one connection once it has been
-        // opened.
+        // Encryption is required with a validated server certificate, and the pool keeps at least
+        // one connection once it has been opened.
         var builder = new SqlConnectionStringBuilder
         {
             DataSource = AppDatabaseConfig.ServerName,
             InitialCatalog = AppDatabaseConfig.DatabaseName,
             IntegratedSecurity = true,
             Encrypt = SqlConnectionEncryptOption.Mandatory,
-            TrustServerCertificate = true,
+            TrustServerCertificate = false,
             ApplicationName = "Trovalo",
             ConnectTimeout = 10,
             Pooling = true,

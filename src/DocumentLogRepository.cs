@@ -836,7 +836,7 @@ public sealed class DocumentLogRepository
             InitialCatalog = AppDatabaseConfig.DatabaseName,
             IntegratedSecurity = true,
             Encrypt = SqlConnectionEncryptOption.Mandatory,
-            TrustServerCertificate = true,
+            TrustServerCertificate = false,
             ApplicationName = "Trovalo",
             ConnectTimeout = 10,
             Pooling = true,

@@ -69,9 +69,9 @@ public sealed class DocumentRegistrationSuggestionService : IDocumentRegistratio
                 $"Inferred from the extracted checklist reference {checklistReference}.",
                 MetadataSourceType.Suggested);
             // This reads the winning suggestion, whether it was supplied earlier or just added.
-            analysisResult.Description ??= suggestions.Last(item => item.FieldName == "Description").Value;
-            analysisResult.Subject ??= suggestions.Last(item => item.FieldName == "Subject").Value;
-            analysisResult.DocumentType ??= suggestions.Last(item => item.FieldName == "Document Type").Value;
+            analysisResult.Description ??= suggestions.Last(item => item.FieldName.Equals("Description", StringComparison.OrdinalIgnoreCase)).Value;
+            analysisResult.Subject ??= suggestions.Last(item => item.FieldName.Equals("Subject", StringComparison.OrdinalIgnoreCase)).Value;
+            analysisResult.DocumentType ??= suggestions.Last(item => item.FieldName.Equals("Document Type", StringComparison.OrdinalIgnoreCase)).Value;
         }
         else if (documentText?.HasUsableText == true)
         {
@@ -135,9 +135,9 @@ public sealed class DocumentRegistrationSuggestionService : IDocumentRegistratio
             return;
         }
 
-        // When notes are produced, the summary lives in Notes, so no separate Description
-        // suggestion is offered.
-        suggestions.RemoveAll(suggestion => suggestion.FieldName.Equals("Description", StringComparison.OrdinalIgnoreCase));
+        // When the notes hold the summary, no separate Description suggestion is offered.
+        if (hasSummary)
+            suggestions.RemoveAll(suggestion => suggestion.FieldName.Equals("Description", StringComparison.OrdinalIgnoreCase));
         // The confidence is 0.85 with a summary. Otherwise it is the lowest attribute confidence,
         // or 0.90 if no attribute has one.
         var confidence = hasSummary

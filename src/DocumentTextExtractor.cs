@@ -394,7 +394,7 @@ public sealed class DocumentTextExtractor : IDocumentTextExtractor
                 imageBytes = await Task.Run(() => RenderPdfPage(filePath, pageIndex), cancellationToken)
                     .ConfigureAwait(false);
             }
-            catch (Exception exception)
+            catch (Exception exception) when (exception is not OperationCanceledException)
             {
                 return Failure(
                     DocumentTextExtractionStatus.Failed,

@@ -43,7 +43,7 @@ public sealed class LocalTesseractOcrEngine : IDocumentOcrEngine
             {
                 return Failure(DocumentTextExtractionStatus.FileUnreadable, error.Message);
             }
-            catch (Exception error)
+            catch (Exception error) when (error is not OperationCanceledException)
             {
                 return Failure(DocumentTextExtractionStatus.Failed, error.Message);
             }
@@ -70,7 +70,7 @@ public sealed class LocalTesseractOcrEngine : IDocumentOcrEngine
             {
                 return ProcessBestOrientation(encodedImage, cancellationToken);
             }
-            catch (Exception error)
+            catch (Exception error) when (error is not OperationCanceledException)
             {
                 return Failure(DocumentTextExtractionStatus.Failed, error.Message);
             }

@@ -301,11 +301,11 @@ public sealed class frmDocumentListCriteria : Form
 
             var value = GetDisplayValue(row, column.Name);
             // A date column uses exact-day matching only when the criterion parses as a date;
-            // other text falls through to the contains test. A row value that does not parse as a
-            // date never matches.
+            // other text falls through to the contains test. The row value is read back the same
+            // way, from its invariant text; one that does not parse as a date never matches.
             if (IsDateColumn(column.Name) && TryParseDate(criterion, out var date))
             {
-                if (!DateTime.TryParse(value, CultureInfo.CurrentCulture, DateTimeStyles.None, out var rowDate) ||
+                if (!TryParseDate(value, out var rowDate) ||
                     rowDate.Date != date.Date)
                 {
                     return false;
@@ -409,7 +409,7 @@ public sealed class frmDocumentListCriteria : Form
                string.Equals(columnName, "DateSequence", StringComparison.OrdinalIgnoreCase);
     }
 
-    private static bool TryParseDate(string value, out DateTime date)
+    internal static bool TryParseDate(string value, out DateTime date)
     {
         // The fixed formats are tried first in the invariant culture, so "03/04/2026" always means
         // March 4; only after that is the current culture used.

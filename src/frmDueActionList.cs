@@ -27,6 +27,8 @@ namespace TalneFen
                 FormatColumns();
                 ColorRows();
             };
+            // Sorting rebuilds the rows, so they are coloured again.
+            dgvDueActions.Sorted += (_, _) => ColorRows();
             dgvDueActions.DataSource = dueActions;
             FormatColumns();
             ColorRows();
@@ -203,6 +205,12 @@ namespace TalneFen
 
         private void ColorRows()
         {
+            // A narrower query without a due date has nothing to colour.
+            if (!dgvDueActions.Columns.Contains("ActionRequiredDate"))
+            {
+                return;
+            }
+
             foreach (DataGridViewRow row in dgvDueActions.Rows)
             {
                 // Rows without a DateTime due date, such as DBNull, keep the default style.

@@ -579,6 +579,12 @@ namespace TalneFen
                 DateTime returnedDate = dtpReturnedDate.Checked ? dtpReturnedDate.Value.Date : DateTime.Today;
                 circulationRepository.CheckIn(circulationId, txtCheckedInBy.Text, returnedDate, RichTextFormattingHelper.GetContent(ricReturnNote));
                 MessageBox.Show("The file has been checked in.", "File Circulation", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                // Found folders show their circulation status, so the results are searched again.
+                if (dataGridView1.DataSource is not null)
+                {
+                    SearchDocuments();
+                }
+
                 LoadCurrentlyOut();
                 LoadHistoryForSelectedFile();
                 ClearCheckinFieldsOnly();

@@ -174,23 +174,25 @@ namespace TalneFen
 
             try
             {
-                DocumentLogRecord record = BuildRecordFromForm();
                 string typedDocumentType = txtDocumentType.Text.Trim();
+                // A code cannot be saved without a name. This is checked before the record is
+                // built, because building it copies or renames an electronic file.
+                if (!string.IsNullOrWhiteSpace(NormalizeDocumentTypeCode(cmbDocumentType.Text)) && string.IsNullOrWhiteSpace(typedDocumentType))
+                {
+                    MessageBox.Show(
+                        "Enter the document type name before saving a new document type.",
+                        "Save Document",
+                        MessageBoxButtons.OK,
+                        MessageBoxIcon.Information);
+
+                    return;
+                }
+
+                DocumentLogRecord record = BuildRecordFromForm();
                 // Any non-blank code, whether listed or typed, is sent to SaveDocumentType
-                // together with the name box text. A code cannot be saved without a name.
+                // together with the name box text.
                 if (!string.IsNullOrWhiteSpace(record.DocumentTypeCode))
                 {
-                    if (string.IsNullOrWhiteSpace(typedDocumentType))
-                    {
-                        MessageBox.Show(
-                            "Enter the document type name before saving a new document type.",
-                            "Save Document",
-                            MessageBoxButtons.OK,
-                            MessageBoxIcon.Information);
-
-                        return;
-                    }
-
                     documentLogRepository.SaveDocumentType(record.DocumentTypeCode, typedDocumentType);
                 }
 
@@ -207,9 +209,10 @@ namespace TalneFen
                 RefreshDocumentFromLookup();
                 LoadLookupData();
 
-                SelectComboItemByColumn(cmbCat, "CategoryCode", record.CategoryCode);
+                SelectCollectionAndCategory(record.CategoryCode);
                 SelectComboItemByColumn(cmbFolderNr, "FolderNumber", record.FolderNumber);
                 SelectComboItemByColumn(cmbDocumentType, "DocumentTypeCode", record.DocumentTypeCode);
+                SelectComboItemByColumn(cmbMediaType, "MediaTypeCode", record.MediaTypeCode);
                 // The rebound lookups lose the rest of an edited record, so the saved record is loaded back.
                 if (CurrentMode == RegisterMode.EditRecord)
                     LoadRecordIntoForm();
@@ -1166,14 +1169,14 @@ namespace TalneFen
                     RecordAccepted("Notes");
                 }
 
-                string? documentDate = Accept("Document Date", result.DocumentDate?.ToString("MM/dd/yyyy"));
-                // Accepted only if the reviewed text parses as a date in the current culture, or
+                string? documentDate = Accept("Document Date", result.DocumentDate?.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture));
+                // Accepted only if the reviewed text parses as a date, MM/dd/yyyy first as offered, or
                 // the result carries a date. When the text parses it wins; otherwise the result's
                 // date is used.
                 if (documentDate is not null &&
-                    (result.DocumentDate is not null || DateTime.TryParse(documentDate, out _)))
+                    (result.DocumentDate is not null || frmDocumentListCriteria.TryParseDate(documentDate, out _)))
                 {
-                    DateTime selectedDate = DateTime.TryParse(documentDate, out DateTime reviewedDate)
+                    DateTime selectedDate = frmDocumentListCriteria.TryParseDate(documentDate, out DateTime reviewedDate)
                         ? reviewedDate.Date
                         : result.DocumentDate!.Value.Date;
                     dtpDocumentDate.Value = selectedDate;
@@ -2120,7 +2123,7 @@ namespace TalneFen
             }
             catch (ArgumentException)
             {
-                return value;
+                return StripReadableTextFromBrokenRtf(value);
             }
             catch (InvalidOperationException)
             {
@@ -2157,7 +2160,7 @@ namespace TalneFen
                 RegexOptions.Singleline);
 
             text = Regex.Replace(text, @"\\'[0-9a-fA-F]{2}", " ");
-            text = text.Replace(@"\par", Environment.NewLine);
+            text = Regex.Replace(text, @"\\par(?![a-zA-Z])", Environment.NewLine);
             text = text.Replace(@"\tab", "\t");
             text = text.Replace(@"\bullet", "*");
             text = Regex.Replace(text, @"\\[a-zA-Z]+\d* ?", string.Empty);

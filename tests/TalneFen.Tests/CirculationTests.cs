@@ -76,10 +76,18 @@ public class CirculationTests
         FormDriver.Call(form, "SelectSearchResult");
         Assert.Equal(["This folder is already checked out to Walk In Borrower."], CheckOut(form, "Someone Else", null));
 
-        new FileCirculationRepository().CheckIn((long)open["CirculationID"], "Records Clerk", DateTime.Today, string.Empty);
+        var currentlyOut = FormDriver.Field<DataGridView>(form, "dgvCurrentlyOut");
+        currentlyOut.CurrentCell = currentlyOut.Rows.Cast<DataGridViewRow>().Single(row => ((DataRowView)row.DataBoundItem!)["CategoryCode"].Equals(category)).Cells.Cast<DataGridViewCell>().First(cell => cell.Visible);
+        FormDriver.Field<TextBox>(form, "txtCheckedInBy").Text = "Records Clerk";
+        FormDriver.Answering(() => FormDriver.Field<Button>(form, "btnCheckIn").PerformClick());
         var history = new FileCirculationRepository().GetHistory(category, "003").Rows.Cast<DataRow>().Single();
         Assert.Equal("Returned", history["Status"]);
         Assert.Equal(string.Empty, documents.SearchDocuments("Lease " + category).Rows[0]["CirculationStatus"]);
+
+        // The same search result, selected again, checks out once more.
+        results.CurrentCell = results.Rows[0].Cells.Cast<DataGridViewCell>().First(cell => cell.Visible);
+        FormDriver.Call(form, "SelectSearchResult");
+        Assert.Equal(["The file has been checked out."], CheckOut(form, "Someone Else", null));
     }
 
     [Fact]

@@ -82,6 +82,14 @@ public class DocumentRecordTests
         using var form = NewRegister(category, "001", "Electronic " + category);
         FormDriver.Call(form, "SelectComboItemByColumn", FormDriver.Field<ComboBox>(form, "cmbMediaType"), "MediaTypeCode", "ELECTRONIC");
         FormDriver.Field<TextBox>(form, "txtElectronicFile").Text = source;
+        // A new type code without its name is refused before the file is copied.
+        string managed = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ElreDex", "ElectronicRecords", FormDriver.Field<TextBox>(form, "txtRegisterID").Text);
+        int Copies() => Directory.Exists(managed) ? Directory.GetFiles(managed).Length : 0;
+        int copies = Copies();
+        FormDriver.Field<ComboBox>(form, "cmbDocumentType").Text = "NEWTYPE";
+        Assert.Equal(["Enter the document type name before saving a new document type."], Save(form, DialogResult.OK));
+        Assert.Equal(copies, Copies());
+        FormDriver.Field<ComboBox>(form, "cmbDocumentType").Text = string.Empty;
 
         Save(form, DialogResult.OK);
 
@@ -116,7 +124,7 @@ public class DocumentRecordTests
     }
 
     [Fact]
-    public void An_edited_electronic_record_of_a_second_collection_stays_as_saved_and_saves_again()
+    public void Records_of_a_second_collection_print_their_folder_and_an_edited_one_saves_again()
     {
         string code = DatabaseFixture.UniqueCode("ZC");
         // The managed copies outlive the test database, so the subjects name this run.
@@ -128,6 +136,22 @@ public class DocumentRecordTests
         masterData.SaveCategory(null, collection, code, "Zoning", true, string.Empty);
         int categoryID = masterData.GetCategories().Rows.Cast<DataRow>().Where(row => (string)row["CategoryCode"] == code).Select(row => (int)row["CategoryID"]).Single();
         masterData.SaveFolder(null, categoryID, "001", "Permits", new DateTime(2024, 1, 2), true, string.Empty);
+        using (var paper = NewRegister(code, "001", "Zoning map " + code))
+        {
+            FormDriver.Call(paper, "SelectCollectionAndCategory", code);
+            FormDriver.Call(paper, "SelectComboItemByColumn", FormDriver.Field<ComboBox>(paper, "cmbFolderNr"), "FolderNumber", "001");
+            string cover = string.Empty;
+            FormDriver.Answering(() => FormDriver.Field<Button>(paper, "btnCancel").PerformClick(), DialogResult.Yes, dialog =>
+            {
+                if (dialog is PrintPreviewDialog preview)
+                {
+                    cover = PrintedText(preview.Document);
+                    preview.Close();
+                }
+            });
+            Assert.Contains("Permits", cover);
+        }
+
         string source = ReadDocumentTests.TempFile(".txt");
         File.WriteAllText(source, "zoning permit");
         using (var register = NewRegister(code, "001", "Zoning permit " + code))
@@ -197,6 +221,25 @@ public class DocumentRecordTests
         Assert.Contains("Tender beta", ((ComboBox)subjectBox).Items.Cast<string>());
         subjectBox.Text = "BETA";
         Assert.Equal("Tender beta", Assert.Single(grid.Rows.Cast<DataGridViewRow>()).Cells["Subject"].Value);
+
+        // The print criteria match a document date on a day-first regional setting.
+        var culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
+        try
+        {
+            using var criteria = new frmDocumentListCriteria();
+            criteria.Show();
+            FormDriver.PumpUntil(() => FormDriver.Field<DataTable>(criteria, "allDocuments").Rows.Count > 0);
+            var boxes = FormDriver.Field<Dictionary<string, Control>>(criteria, "criteriaBoxes");
+            boxes["CategoryCode"].Text = category;
+            boxes["DocumentDate"].Text = DateTime.Today.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+            FormDriver.Call(criteria, "ApplyCriteria");
+            Assert.Equal(2, FormDriver.Field<DataTable>(criteria, "filteredDocuments").Rows.Count);
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = culture;
+        }
     }
 
     [Fact]
@@ -320,5 +363,14 @@ public class DocumentRecordTests
         Assert.Equal("Due Date", grid.Columns["ActionRequiredDate"].HeaderText);
         Assert.False(grid.Columns["IsArchived"].Visible);
         Assert.Equal(Color.LightPink, grid.Rows.Cast<DataGridViewRow>().Single(row => row.Cells["CategoryCode"].Value.Equals(category)).DefaultCellStyle.BackColor);
+        grid.Sort(grid.Columns["Subject"], System.ComponentModel.ListSortDirection.Descending);
+        Assert.Equal(Color.LightPink, grid.Rows.Cast<DataGridViewRow>().Single(row => row.Cells["CategoryCode"].Value.Equals(category)).DefaultCellStyle.BackColor);
+
+        // A narrower query without the due date still opens.
+        var narrow = repository.GetUpcomingActionDocuments();
+        narrow.Columns.Remove("ActionRequiredDate");
+        using var narrowList = new frmDueActionList(narrow, canCirculateFiles: true);
+        narrowList.Show();
+        Assert.Equal("Category", FormDriver.Field<DataGridView>(narrowList, "dgvDueActions").Columns["CategoryCode"].HeaderText);
     }
 }

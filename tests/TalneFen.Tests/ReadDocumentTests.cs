@@ -109,13 +109,23 @@ public class ReadDocumentTests
         FormDriver.Field<ComboBox>(form, "cmbRetention").SelectedIndex = 5;
         var subject = FormDriver.Field<TextBox>(form, "txtSubject");
 
-        FormDriver.Answering(() =>
+        // On a day-first regional setting, the accepted date keeps its month and day.
+        var culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
+        try
         {
-            // As Browse does once a file is chosen.
-            FormDriver.Field<Button>(form, "btnAnalyzeDocument").Enabled = true;
-            FormDriver.Field<Button>(form, "btnAnalyzeDocument").PerformClick();
-            FormDriver.PumpUntil(() => subject.Text.Length > 0);
-        }, respond: review => FormDriver.Call(review, "AcceptSelected"));
+            FormDriver.Answering(() =>
+            {
+                // As Browse does once a file is chosen.
+                FormDriver.Field<Button>(form, "btnAnalyzeDocument").Enabled = true;
+                FormDriver.Field<Button>(form, "btnAnalyzeDocument").PerformClick();
+                FormDriver.PumpUntil(() => subject.Text.Length > 0);
+            }, respond: review => FormDriver.Call(review, "AcceptSelected"));
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = culture;
+        }
         Assert.Equal("Harbor Master Office", FormDriver.Field<ComboBox>(form, "txtDocumentFrom").Text);
         Assert.Equal(new DateTime(2025, 2, 10), FormDriver.Field<DateTimePicker>(form, "dtpDocumentDate").Value.Date);
         long recordId = long.Parse(FormDriver.Field<TextBox>(form, "txtRegisterID").Text);
