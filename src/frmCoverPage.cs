@@ -61,10 +61,12 @@ namespace TalneFen
                 ? Color.Red
                 : Color.FromArgb(64, 0, 64);
             // The style is replaced, not combined with the old one, so loading another record
-            // clears an earlier bold.
+            // clears an earlier bold. The replaced font is this form's own, so it is released.
+            var previousDisposeFont = txtDisposeDate.Font;
             txtDisposeDate.Font = new Font(
-                txtDisposeDate.Font,
+                previousDisposeFont,
                 data.DoNotDispose ? FontStyle.Bold : FontStyle.Regular);
+            previousDisposeFont.Dispose();
             lblFileName.Text = data.FileName;
             lblOriginatingEntity.Text = data.Description;
             lblSubject.Text = data.Subject;
