@@ -457,8 +457,9 @@ namespace TalneFen
                 key,
                 defaultValue.ToString(CultureInfo.InvariantCulture));
             // Falls back to the current culture so a value written with a local decimal separator
-            // still parses. Integers get no such fallback.
-            return decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal parsed)
+            // still parses; the invariant parse takes no thousands separator, so it leaves such a
+            // value to the fallback. Integers get no such fallback.
+            return decimal.TryParse(value, NumberStyles.Number & ~NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out decimal parsed)
                 || decimal.TryParse(value, out parsed)
                     ? parsed
                     : defaultValue;

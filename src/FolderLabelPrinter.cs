@@ -122,6 +122,9 @@ public static class FolderLabelPrinter
         float labelHeight = settings.LabelHeight;
         if (labelWidth <= 0f || labelHeight <= 0f)
         {
+            // No label fits a sheet without a size, so the run ends here instead of asking for
+            // pages without end.
+            currentIndex = labels.Count;
             return;
         }
 
@@ -303,18 +306,18 @@ public static class FolderLabelPrinter
         }
 
         // Zoom keeps the image's own shape inside the logo box, centred along the spare axis.
-        // Example: a 2:1 image in a 100x110 box is drawn 100x50 at y 30.
+        // Example: a 2:1 image in a 100x110 box at the origin is drawn 100x50 at y 30.
         float imageAspect = pictureBox.Image.Width / (float)pictureBox.Image.Height;
         float boxAspect = logoBounds.Width / logoBounds.Height;
 
         if (imageAspect > boxAspect)
         {
             float height = logoBounds.Width / imageAspect;
-            return new RectangleF(0, (logoBounds.Height - height) / 2, logoBounds.Width, height);
+            return new RectangleF(logoBounds.X, logoBounds.Y + (logoBounds.Height - height) / 2, logoBounds.Width, height);
         }
 
         float width = logoBounds.Height * imageAspect;
-        return new RectangleF((logoBounds.Width - width) / 2, 0, width, logoBounds.Height);
+        return new RectangleF(logoBounds.X + (logoBounds.Width - width) / 2, logoBounds.Y, width, logoBounds.Height);
     }
 
     /// <summary>
@@ -388,7 +391,11 @@ public static class FolderLabelPrinter
 
         private static decimal GetDecimal(string key, decimal defaultValue)
         {
-            return decimal.TryParse(CustomerSettingsRepository.GetSettingValue(key, defaultValue.ToString(System.Globalization.CultureInfo.InvariantCulture)), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out decimal value)
+            // No thousands separator, so a value written with a decimal comma reads in the current
+            // culture, as the options dialog reads it.
+            string text = CustomerSettingsRepository.GetSettingValue(key, defaultValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            return decimal.TryParse(text, System.Globalization.NumberStyles.Number & ~System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out decimal value)
+                || decimal.TryParse(text, out value)
                 ? value
                 : defaultValue;
         }

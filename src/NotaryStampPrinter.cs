@@ -9,7 +9,7 @@ namespace TalneFen
 {
     public static class NotaryStampPrinter
     {
-        private const string ConnecticutSealPath = @"D:\Documents\A_Visual_Studio\ERP_Development\Grapics\TalneFen\RenmeTo\OIP Firefly Upscaler 4x scale.png";
+        private static readonly string ConnecticutSealPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "OIP Firefly Upscaler 4x scale.png");
         private const decimal NotarySealDiameterInches = 1.50m;
 
         public static void ShowPreview(IWin32Window owner, NotaryStampData data)
@@ -326,8 +326,8 @@ namespace TalneFen
             RectangleF headerBounds = new RectangleF(bounds.X + 12, bounds.Y + 9, bounds.Width - 24, 24);
             graphics.DrawString("TAX DOCUMENT", headerFont, textBrush, headerBounds, centered);
 
-            // The jurisdiction row is always added, even when it is empty. The labelled rows are
-            // added only when their value is not blank.
+            // The jurisdiction row is always added, with its default label when it is empty. The
+            // labelled rows are added only when their value is not blank.
             List<string> lines = new List<string>
             {
                 GetStampLine(data, "Received / Filed")
@@ -669,7 +669,8 @@ namespace TalneFen
 
         private static string GetStampLine(NotaryStampData data, string defaultValue)
         {
-            return TrimValue(data.Jurisdiction);
+            string jurisdiction = TrimValue(data.Jurisdiction);
+            return jurisdiction.Length > 0 ? jurisdiction : defaultValue;
         }
 
         private static string GetCommissionLine(NotaryStampData data)

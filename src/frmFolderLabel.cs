@@ -35,15 +35,20 @@ public class frmFolderLabel : Form
 
         lblFileNumber.Text = data.FileNumber;
         rtbLabelLow.Text = data.FileName;
+        // The fonts replaced here are this form's own, so they are released.
+        var previousTopFont = lblFileNumber.Font;
         lblFileNumber.Font = CreateLabelFont(
             data.LabelFontFamily,
             data.TopFontSizePoints,
-            lblFileNumber.Font);
+            previousTopFont);
+        previousTopFont.Dispose();
 
+        var previousBottomFont = rtbLabelLow.Font;
         rtbLabelLow.Font = CreateLabelFont(
             data.LabelFontFamily,
             data.BottomFontSizePoints,
-            rtbLabelLow.Font);
+            previousBottomFont);
+        previousBottomFont.Dispose();
 
         // A null picture keeps the previous image instead of clearing it.
         if (data.Picture != null)

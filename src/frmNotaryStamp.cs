@@ -159,7 +159,7 @@ public sealed class frmNotaryStamp : Form
             txtNotaryName.Text = GetText(settings, SettingKey(NotaryNameKey), GetDefaultPrimaryName(settings));
             txtJurisdiction.Text = GetText(settings, SettingKey(JurisdictionKey), GetDefaultJurisdiction());
             txtCommissionNumber.Text = GetText(settings, SettingKey(CommissionNumberKey), string.Empty);
-            cmbCorporateOrganizationType.Text = GetText(settings, SettingKey(CommissionNumberKey), GetDefaultCorporateOrganizationType(txtNotaryName.Text));
+            cmbCorporateOrganizationType.Text = GetCorporateOrganizationType(GetText(settings, SettingKey(CommissionNumberKey), GetDefaultCorporateOrganizationType(txtNotaryName.Text)), txtNotaryName.Text);
             txtCounty.Text = GetText(settings, SettingKey(CountyKey), string.Empty);
             txtState.Text = GetText(settings, SettingKey(StateKey), GetDefaultState());
             stampColor = GetColor(settings, SettingKey(StampColorKey), Color.Black);

@@ -34,6 +34,21 @@ public class LabelAndStampTests
 
         Assert.Equal(2, pages.Length);
         Assert.True(HasInk(pages[1].Image));
+
+        // A label width stored as zero fits no label, and the run ends after one page.
+        var settings = new CustomerSettingsRepository();
+        settings.SaveSettings(new() { [CustomerSettingsRepository.LabelWidth] = "0" });
+        try
+        {
+            var document = FolderLabelPrinter.CreatePrintDocument(labels);
+            int printed = 0;
+            document.PrintPage += (_, e) => e.HasMorePages &= ++printed < 5;
+            Assert.Single(Pages(document));
+        }
+        finally
+        {
+            settings.SaveSettings(new() { [CustomerSettingsRepository.LabelWidth] = string.Empty });
+        }
     }
 
     /// <summary>The PDFs cups-pdf has written: in PDF under the user's home (as HOME or /etc/passwd names it), or its anonymous folder.</summary>
@@ -166,6 +181,51 @@ public class LabelAndStampTests
         var messages = FormDriver.Answering(() => FormDriver.Call(form, "AssignNewContainer"));
 
         Assert.Equal(["Tick at least one document for the new container."], messages);
+    }
+
+    [Fact]
+    public void A_corporate_seal_saved_with_a_legal_form_shows_its_organization_type()
+    {
+        var settings = new CustomerSettingsRepository();
+        settings.SaveSettings(new() { ["CorporateSealStamp.CommissionNumber"] = "LLC" });
+        try
+        {
+            using var form = new frmNotaryStamp("CorporateSeal");
+            form.Show();
+            Assert.Equal("Organized", FormDriver.Field<ComboBox>(form, "cmbCorporateOrganizationType").Text);
+        }
+        finally
+        {
+            settings.SaveSettings(new() { ["CorporateSealStamp.CommissionNumber"] = string.Empty });
+        }
+    }
+
+    [Fact]
+    public void The_commission_stamp_prints_the_seal_image_kept_beside_the_program()
+    {
+        var data = new NotaryStampData { StampStyle = "Rectangular Commission", NotaryName = "Jane Roe" };
+        int Ink()
+        {
+            using var page = new Bitmap(Assert.Single(Pages(NotaryStampPrinter.CreatePrintDocument(data))).Image);
+            return Enumerable.Range(0, page.Width).Sum(x => Enumerable.Range(0, page.Height).Count(y => page.GetPixel(x, y) is { A: > 0, R: < 128 }));
+        }
+
+        int withoutSeal = Ink();
+        string seal = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "OIP Firefly Upscaler 4x scale.png");
+        using (var image = new Bitmap(40, 40))
+        {
+            using (var graphics = Graphics.FromImage(image)) graphics.Clear(Color.Black);
+            image.Save(seal, System.Drawing.Imaging.ImageFormat.Png);
+        }
+
+        try
+        {
+            Assert.True(Ink() > withoutSeal + 1000);
+        }
+        finally
+        {
+            File.Delete(seal);
+        }
     }
 
     [Theory]
