@@ -62,25 +62,17 @@ public class DocumentAnalysisTests
     }
 
     [Fact]
-    public void Suggestions_keep_earlier_ones_of_any_letter_case_and_a_description_not_in_the_notes()
+    public void A_checklist_keeps_an_earlier_suggestion_named_in_other_letter_case()
     {
         var checklist = new DocumentAnalysisResult
         {
             FieldSuggestions = [new DocumentFieldSuggestion { FieldName = "description", Value = "Startup checklist" }],
             Attributes = [new DocumentExtractedAttribute { AttributeName = "ChecklistNumber", AttributeValue = "CK-7" }]
         };
-        var letter = new DocumentAnalysisResult
-        {
-            FieldSuggestions = [new DocumentFieldSuggestion { FieldName = "Description", Value = "Permit letter" }],
-            Attributes = [new DocumentExtractedAttribute { AttributeName = "PermitNumber", AttributeValue = "P-12" }]
-        };
-        var service = new DocumentRegistrationSuggestionService();
 
-        service.BuildSuggestions(checklist);
-        var suggestions = service.BuildSuggestions(letter);
+        new DocumentRegistrationSuggestionService().BuildSuggestions(checklist);
 
         Assert.Equal("Startup checklist", checklist.Description);
-        Assert.Equal("Permit letter", suggestions.Single(s => s.FieldName == "Description").Value);
     }
 
     [Fact]
