@@ -441,7 +441,7 @@ namespace TalneFen
             return Math.Min(number.Maximum, Math.Max(number.Minimum, value));
         }
 
-        private static int GetIntSetting(string key, int defaultValue)
+        internal static int GetIntSetting(string key, int defaultValue)
         {
             string value = CustomerSettingsRepository.GetSettingValue(
                 key,
@@ -451,7 +451,7 @@ namespace TalneFen
                 : defaultValue;
         }
 
-        private static decimal GetDecimalSetting(string key, decimal defaultValue)
+        internal static decimal GetDecimalSetting(string key, decimal defaultValue)
         {
             string value = CustomerSettingsRepository.GetSettingValue(
                 key,

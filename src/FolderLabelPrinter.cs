@@ -369,35 +369,15 @@ public static class FolderLabelPrinter
         {
             return new LabelSheetSettings
             {
-                Rows = GetInt("LabelRows", 10),
-                Columns = GetInt("LabelColumns", 3),
-                TopMargin = InchesToHundredths(GetDecimal("LabelTopMargin", .44m)),
-                LeftMargin = InchesToHundredths(GetDecimal("LabelLeftMargin", .10m)),
-                LabelWidth = InchesToHundredths(GetDecimal("LabelWidth", 2.625m)),
-                LabelHeight = InchesToHundredths(GetDecimal("LabelHeight", 1.00m)),
-                HorizontalGap = InchesToHundredths(GetDecimal("LabelHorizontalGap", .15m)),
-                VerticalGap = InchesToHundredths(GetDecimal("LabelVerticalGap", .00m)),
+                Rows = FolderLabelPrintOptionsDialog.GetIntSetting("LabelRows", 10),
+                Columns = FolderLabelPrintOptionsDialog.GetIntSetting("LabelColumns", 3),
+                TopMargin = InchesToHundredths(FolderLabelPrintOptionsDialog.GetDecimalSetting("LabelTopMargin", .44m)),
+                LeftMargin = InchesToHundredths(FolderLabelPrintOptionsDialog.GetDecimalSetting("LabelLeftMargin", .10m)),
+                LabelWidth = InchesToHundredths(FolderLabelPrintOptionsDialog.GetDecimalSetting("LabelWidth", 2.625m)),
+                LabelHeight = InchesToHundredths(FolderLabelPrintOptionsDialog.GetDecimalSetting("LabelHeight", 1.00m)),
+                HorizontalGap = InchesToHundredths(FolderLabelPrintOptionsDialog.GetDecimalSetting("LabelHorizontalGap", .15m)),
+                VerticalGap = InchesToHundredths(FolderLabelPrintOptionsDialog.GetDecimalSetting("LabelVerticalGap", .00m)),
             };
-        }
-
-        private static int GetInt(string key, int defaultValue)
-        {
-            // An unparsable stored value falls back to the default. Values are written and parsed
-            // with the invariant culture, as FolderLabelPrintOptionsDialog writes them.
-            return int.TryParse(CustomerSettingsRepository.GetSettingValue(key, defaultValue.ToString(System.Globalization.CultureInfo.InvariantCulture)), System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out int value)
-                ? value
-                : defaultValue;
-        }
-
-        private static decimal GetDecimal(string key, decimal defaultValue)
-        {
-            // No thousands separator, so a value written with a decimal comma reads in the current
-            // culture, as the options dialog reads it.
-            string text = CustomerSettingsRepository.GetSettingValue(key, defaultValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
-            return decimal.TryParse(text, System.Globalization.NumberStyles.Number & ~System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out decimal value)
-                || decimal.TryParse(text, out value)
-                ? value
-                : defaultValue;
         }
 
         private static float InchesToHundredths(decimal inches)
